@@ -170,7 +170,8 @@ namespace OSGeo.Map.BulkCopyManager
             // 
             // imageList1
             // 
-            this.imageList1.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageList1.ImageStream")));
+            foreach (string key in new string[] { "schema.ico", "data_table.ico", "feature_class.ico", "data_property.ico", "geometry_property.ico" })
+                this.imageList1.Images.Add(key, (System.Drawing.Image)resources.GetObject(key));
             this.imageList1.TransparentColor = System.Drawing.Color.Transparent;
             this.imageList1.Images.SetKeyName(0, "schema.ico");
             this.imageList1.Images.SetKeyName(1, "data_table.ico");

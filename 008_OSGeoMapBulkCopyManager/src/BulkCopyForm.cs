@@ -69,6 +69,7 @@ namespace OSGeo.Map.BulkCopyManager
             // Must run before InitializeMemeber, which sets EnableDefaultValueSetting and so
             // writes to cmbPropertyType and txtPropertyValue.
             InitializeComponent();
+            InitializeLayout();
             InitializeMemeber();
         }
 
@@ -1219,19 +1220,10 @@ namespace OSGeo.Map.BulkCopyManager
                 }
                 isFirstCallback = false;
             }
-            Message msg;
-            int rt = 0;
             // Pumps every pending window message while Execute is still running on this thread, so
             // the progress dialog repaints and its cancel click can reach
-            // progressDialog_CopyCancelled. The last argument 1 removes each message from the
-            // queue (PM_REMOVE), so the loop ends once the queue is empty.
-            while ((rt = PeekMessage(out msg, IntPtr.Zero, 0, 0, 1)) != 0)
-            {
-                if (rt == -1)//Error
-                    break;
-                TranslateMessage(ref msg);
-                DispatchMessage(ref msg);
-            }
+            // progressDialog_CopyCancelled.
+            Application.DoEvents();
 
             // Cancellation is seen only here, at the next reported object. Setting Status asks the
             // copy to stop, and SynchronizeBulkCopyEnd then treats the run as finished rather than
