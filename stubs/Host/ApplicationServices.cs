@@ -1,7 +1,8 @@
 // Stand-in for the CAD host's application services (Autodesk.AutoCAD.ApplicationServices): one open
-// drawing, its editor, and modal dialogs shown as plain modal forms.
+// drawing (its database, transactions and editor), and modal dialogs shown as plain modal forms.
 using System;
 using System.Windows.Forms;
+using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 
 namespace Autodesk.AutoCAD.ApplicationServices
@@ -53,11 +54,28 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
     public sealed partial class Document
     {
-        private readonly Editor editor = new Editor();
+        private readonly Editor editor;
+        private readonly Database database = new Database();
+
+        public Document()
+        {
+            editor = new Editor(this);
+        }
 
         public Editor Editor
         {
             get { return editor; }
+        }
+
+        public Database Database
+        {
+            get { return database; }
+        }
+
+        /// <summary>The database's own transaction manager: both share one stack of transactions.</summary>
+        public TransactionManager TransactionManager
+        {
+            get { return database.TransactionManager; }
         }
     }
 }

@@ -44,3 +44,90 @@ namespace Autodesk.AutoCAD.Runtime
         public string HelpTopic { get; private set; }
     }
 }
+
+namespace Autodesk.AutoCAD.Runtime
+{
+    /// <summary>Makes a command available only where the named host module file exists.</summary>
+    [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+    public sealed class FileExistsConditionAttribute : Attribute
+    {
+        public FileExistsConditionAttribute(string fileName)
+        {
+            FileName = fileName;
+        }
+
+        public string FileName { get; private set; }
+    }
+
+    /// <summary>The status codes that the stand-in reports.</summary>
+    public enum ErrorStatus
+    {
+        OK = 0,
+        InvalidInput = 5,
+        KeyNotFound = 6,
+        NullObjectId = 11,
+        FileNotFound = 25,
+        UnknownHandle = 33,
+        UserBreak = 42,
+        WasErased = 84,
+        NotApplicable = 87,
+        InvalidFileFormat = 90,
+        UnexpectedMemoryCorruption = 158,
+        OperationOnMdiThreadOnly = 468,
+        /// <summary>An underlay item that holds nothing to show (the value of the plug-ins' broken-reference code).</summary>
+        BrokenUnderlayReference = 2000
+    }
+
+    /// <summary>The host's error, carrying its status.</summary>
+    public class Exception : System.Exception
+    {
+        public Exception(ErrorStatus errorStatus)
+            : base(errorStatus.ToString())
+        {
+            ErrorStatus = errorStatus;
+        }
+
+        public Exception(ErrorStatus errorStatus, string message)
+            : base(message)
+        {
+            ErrorStatus = errorStatus;
+        }
+
+        public ErrorStatus ErrorStatus { get; private set; }
+    }
+
+    public static class Interop
+    {
+        public static void ThrowExceptionForErrorStatus(int errorStatus)
+        {
+            if (errorStatus != (int)ErrorStatus.OK)
+                throw new Exception((ErrorStatus)errorStatus);
+        }
+    }
+
+    /// <summary>Base of the host's objects; GetClass gives a type's runtime class.</summary>
+    public abstract class RXObject : IDisposable
+    {
+        public static RXClass GetClass(Type type)
+        {
+            return new RXClass(type);
+        }
+
+        public virtual void Dispose()
+        {
+        }
+    }
+
+    /// <summary>A runtime class: its name and its DXF name (the type's name in upper case).</summary>
+    public sealed class RXClass
+    {
+        internal RXClass(Type type)
+        {
+            Name = type.Name;
+            DxfName = type.Name.ToUpperInvariant();
+        }
+
+        public string Name { get; private set; }
+        public string DxfName { get; private set; }
+    }
+}
