@@ -435,6 +435,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public sealed partial class HostApplicationServices
     {
+        private static readonly HostApplicationServices current = new HostApplicationServices();
+
+        public static HostApplicationServices Current
+        {
+            get { return current; }
+        }
+
         /// <summary>
         /// Finds a file as given, or by its name in the current folder; the file name is matched without
         /// regard to case. Throws FileNotFound when there is none.
