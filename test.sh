@@ -4,5 +4,6 @@ set -e
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
 . db/start.sh
+. 003_AudConfig/setup.sh
 dotnet build Suite.slnx
 xvfb-run -a dotnet test Suite.slnx --no-build

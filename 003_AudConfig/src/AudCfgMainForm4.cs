@@ -8,8 +8,6 @@ using System.Collections;
 using System.ComponentModel;
 using System.Windows.Forms;
 
-using AudMPConfigMsg;
-
 namespace AudConfig
 {
 	/// <summary>

@@ -31,10 +31,10 @@ namespace AudConfig
             ((Control)this.numberSubPanel).Hide();
             ((Control)this.comboSubPanel).Hide();
             ((Control)this.graphicSubPanel).Hide();
-            container.Controls.Add(this.textSubPanel);
-            container.Controls.Add(this.numberSubPanel);
-            container.Controls.Add(this.comboSubPanel);
-            container.Controls.Add(this.graphicSubPanel);
+            container.Controls.Add((Control)this.textSubPanel);
+            container.Controls.Add((Control)this.numberSubPanel);
+            container.Controls.Add((Control)this.comboSubPanel);
+            container.Controls.Add((Control)this.graphicSubPanel);
         }
 
         /// <summary>
