@@ -821,8 +821,8 @@ namespace Autodesk.AutoCAD.Underlay
                     #region Save to the database
 
                     Database db = Application.DocumentManager.MdiActiveDocument.Database;
+                    // The caller's top transaction: the caller commits it, or disposes it to undo this.
                     Transaction trans = db.TransactionManager.TopTransaction;
-                    using (trans)
                     {
                         // then the main named objects dictionary
                         DBDictionary NOD = (DBDictionary)trans.GetObject(db.NamedObjectsDictionaryId, OpenMode.ForWrite);
@@ -1261,7 +1261,7 @@ namespace Autodesk.AutoCAD.Underlay
         public static void PdfAttachCmdLine()
         {
             string definitionFileDependentItemName = LocalResources.GetString("IDS_SHEET");
-            UnderlayHost host = UnderlayHost.DwfHost;
+            UnderlayHost host = UnderlayHost.PdfHost;
             using (Transaction trans =
                 Application.DocumentManager.MdiActiveDocument.TransactionManager.StartTransaction())
             {
