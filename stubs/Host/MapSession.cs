@@ -8,6 +8,10 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Runtime;
 using MdfModel;
+using OSGeo.FDO.Commands;
+using OSGeo.FDO.Commands.Schema;
+using OSGeo.FDO.Connections;
+using OSGeo.FDO.Schema;
 
 namespace Autodesk.AutoCAD.ApplicationServices
 {
@@ -105,9 +109,17 @@ namespace Autodesk.AutoCAD.ApplicationServices
                     return;
                 answers[i] = result.StringResult;
             }
-            if (!doc.ConnectedFeatureSources.ContainsKey(answers[0]))
+            IConnection connection;
+            if (!doc.ConnectedFeatureSources.TryGetValue(answers[0], out connection))
             {
                 doc.Editor.WriteMessage("\nFeature source \"" + answers[0] + "\" is not connected.");
+                return;
+            }
+            FeatureSchema schema = ((IDescribeSchema)connection.CreateCommand(CommandType.CommandType_DescribeSchema)).Execute()[answers[1]];
+            ClassDefinition definition = (schema == null) ? null : schema.Classes[answers[2]];
+            if (definition == null || definition.ClassType != ClassType.ClassType_FeatureClass)
+            {
+                doc.Editor.WriteMessage("\n" + answers[1] + ":" + answers[2] + " is not a feature class of " + answers[0] + ".");
                 return;
             }
             if (answers[3].Length == 0)

@@ -68,7 +68,8 @@ namespace MdfModel
             CalculatedProperties = new List<CalculatedPropertyData>();
         }
 
-        public string Name { get; private set; }
+        /// <summary>Set only while the extension is new, before it is kept with its feature source.</summary>
+        public string Name { get; set; }
         public string FeatureSource { get; private set; }
         public string Schema { get; private set; }
         public string FeatureClass { get; private set; }

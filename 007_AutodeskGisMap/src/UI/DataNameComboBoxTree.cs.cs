@@ -273,7 +273,7 @@ namespace Autodesk.Gis.Map.UI
 				{
 					case QualifiedDataName.Type.keUnknown:
 						{
-							TreeNode featureSourceNode = FindChildNode(Nodes, o.FeatureSource);
+							TreeNode featureSourceNode = FindChildNode(DataNameRoots(o), o.FeatureSource);
 							if (featureSourceNode == null) return null;
 							// An empty schema means the name refers to the feature source itself
 							// rather than a schema under it.
@@ -287,7 +287,7 @@ namespace Autodesk.Gis.Map.UI
 					case QualifiedDataName.Type.keDataTable:
 						{
 							DataTableDataName oDataTable = (DataTableDataName)o;
-							TreeNode featureSourceNode = FindChildNode(Nodes, oDataTable.FeatureSource);
+							TreeNode featureSourceNode = FindChildNode(DataNameRoots(o), oDataTable.FeatureSource);
 							if (featureSourceNode == null) return null;
 							TreeNode schemaNode = FindChildNode(featureSourceNode.Nodes, oDataTable.Schema);
 							if (schemaNode == null) return null;
@@ -298,7 +298,7 @@ namespace Autodesk.Gis.Map.UI
 					case QualifiedDataName.Type.keFeatureClass:
 						{
 							FeatureClassDataName oClass = (FeatureClassDataName)o;
-							TreeNode featureSourceNode = FindChildNode(Nodes, oClass.FeatureSource);
+							TreeNode featureSourceNode = FindChildNode(DataNameRoots(o), oClass.FeatureSource);
 							if (featureSourceNode == null) return null;
 							TreeNode schemaNode = FindChildNode(featureSourceNode.Nodes, oClass.Schema);
 							if (schemaNode == null) return null;
@@ -309,7 +309,7 @@ namespace Autodesk.Gis.Map.UI
 					case QualifiedDataName.Type.keExtension:
 						{
 							ExtensionDataName oExtension = (ExtensionDataName)o;
-							TreeNode featureSourceNode = FindChildNode(Nodes, oExtension.FeatureSource);
+							TreeNode featureSourceNode = FindChildNode(DataNameRoots(o), oExtension.FeatureSource);
 							if (featureSourceNode == null) return null;
 							TreeNode schemaNode = FindChildNode(featureSourceNode.Nodes, oExtension.Schema);
 							if (schemaNode == null) return null;
@@ -496,7 +496,10 @@ namespace Autodesk.Gis.Map.UI
 		[return: MarshalAs(UnmanagedType.U1)]
 		protected override bool NodeInserted(ref DataNode newNode)
 		{
-			// Only feature classes are filtered; every other node type is kept as inserted.
+			// Only feature classes are filtered; every other node type is kept as inserted. Each data
+			// table is recorded in the filter list that the classes are then matched against.
+			if (newNode.QualifiedName.DataNameType == QualifiedDataName.Type.keDataTable)
+				m_classFilterList.Add((DataTableDataName)newNode.QualifiedName);
 			if (newNode.QualifiedName.DataNameType == QualifiedDataName.Type.keFeatureClass)
 			{
 				DataTableDataName pClass = newNode.QualifiedName as DataTableDataName;
