@@ -56,7 +56,7 @@ namespace Autodesk.Gis.Map.UI.DataExtension
                 if (String.Equals(layer.FeatureSource, sFeatureSource, StringComparison.OrdinalIgnoreCase)
                     && layer.ExtensionName.Length > 0
                     && String.Equals(layer.ExtensionName, sExtensionName, StringComparison.OrdinalIgnoreCase))
-                    return layer.Handle;
+                    return layer.Handle.ToString();
             return null;
         }
 

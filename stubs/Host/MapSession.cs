@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Runtime;
 using MdfModel;
@@ -16,11 +17,10 @@ using OSGeo.FDO.Schema;
 namespace Autodesk.AutoCAD.ApplicationServices
 {
     /// <summary>A map layer of the drawing: the features of one feature class, or of an extension of it.</summary>
-    public sealed class MapLayer
+    public sealed class MapLayer : DBObject
     {
-        internal MapLayer(string handle, string name, string featureSource, string schema, string featureClass)
+        internal MapLayer(string name, string featureSource, string schema, string featureClass)
         {
-            Handle = handle;
             Name = name;
             FeatureSource = featureSource;
             Schema = schema;
@@ -28,7 +28,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
             ExtensionName = "";
         }
 
-        public string Handle { get; private set; }
         public string Name { get; private set; }
         public string FeatureSource { get; private set; }
         public string Schema { get; private set; }
@@ -37,15 +36,19 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public string ExtensionName { get; set; }
         /// <summary>Features of the layer edited in the drawing and not yet saved to the feature source.</summary>
         public bool HasOutstandingEdits { get; set; }
+
+        internal override string Describe()
+        {
+            return Name + " over " + Schema + ":" + FeatureClass + "@" + FeatureSource;
+        }
     }
 
     public sealed partial class Document
     {
         private readonly Dictionary<string, MapLayer> mapLayers = new Dictionary<string, MapLayer>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, List<ExtensionData>> extensions = new Dictionary<string, List<ExtensionData>>(StringComparer.OrdinalIgnoreCase);
-        private int nextLayerHandle = 0x100;
 
-        /// <summary>The map layers, by handle (hexadecimal, case-insensitive), in the order they were added.</summary>
+        /// <summary>The map layers (objects of the drawing), by handle (hexadecimal, case-insensitive), in the order they were added.</summary>
         public IDictionary<string, MapLayer> MapLayers
         {
             get { return mapLayers; }
@@ -53,8 +56,9 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
         public MapLayer AddMapLayer(string featureSource, string schema, string featureClass, string name)
         {
-            MapLayer layer = new MapLayer((nextLayerHandle++).ToString("X"), name, featureSource, schema, featureClass);
-            mapLayers.Add(layer.Handle, layer);
+            MapLayer layer = new MapLayer(name, featureSource, schema, featureClass);
+            Database.AddObject(layer);
+            mapLayers.Add(layer.Handle.ToString(), layer);
             return layer;
         }
 
