@@ -229,7 +229,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 {
                     graphics.Clear(Color.White);
                     graphics.DrawRectangle(Pens.Gray, 0, 0, bitmap.Width - 1, bitmap.Height - 1);
-                    graphics.DrawString(Name + "\n" + Coordinates.Number(width) + " x " + Coordinates.Number(height) + " " + Units,
+                    graphics.DrawString(Name + "\n" + Coordinates.Number(width) + " x " + Coordinates.Number(height) + "\n" + Units,
                         SystemFonts.DefaultFont, Brushes.Black, 4, 4);
                 }
                 return bitmap;

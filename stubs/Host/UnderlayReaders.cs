@@ -182,16 +182,20 @@ namespace Autodesk.AutoCAD.DatabaseServices
             byte[] data = File.ReadAllBytes(fileName);
             if (data.Length < 12 || !Encoding.ASCII.GetString(data, 0, 6).Equals("(DWF V", StringComparison.Ordinal))
                 throw NotOfType(fileName, "DWF");
-            ZipArchive package;
+            // The zip's offsets count either from the start of the file or from the end of the header.
             try
             {
-                package = new ZipArchive(new MemoryStream(data), ZipArchiveMode.Read);
+                return Read(fileName, new MemoryStream(data));
             }
             catch (InvalidDataException)
             {
-                package = new ZipArchive(new MemoryStream(data, 12, data.Length - 12), ZipArchiveMode.Read);
+                return Read(fileName, new MemoryStream(data, 12, data.Length - 12));
             }
-            using (package)
+        }
+
+        private static UnderlayItem[] Read(string fileName, Stream zip)
+        {
+            using (ZipArchive package = new ZipArchive(zip, ZipArchiveMode.Read))
             {
                 ZipArchiveEntry manifestEntry = package.Entries.FirstOrDefault(e => e.FullName.Equals("manifest.xml", StringComparison.OrdinalIgnoreCase));
                 if (manifestEntry == null)
