@@ -108,11 +108,6 @@ namespace Autodesk.AutoCAD.EditorInput
             this.ids = ids;
         }
 
-        public int Count
-        {
-            get { return ids.Length; }
-        }
-
         public ObjectId[] GetObjectIds()
         {
             return (ObjectId[])ids.Clone();
@@ -126,11 +121,6 @@ namespace Autodesk.AutoCAD.EditorInput
         public SelectionFilter(TypedValue[] value)
         {
             values = value;
-        }
-
-        public TypedValue[] GetFilter()
-        {
-            return (TypedValue[])values.Clone();
         }
 
         /// <summary>True when the object's DXF name matches every DxfCode.Start pattern of the filter.</summary>
@@ -147,11 +137,6 @@ namespace Autodesk.AutoCAD.EditorInput
         private readonly List<string> names = new List<string>();
 
         public string Default { get; set; }
-
-        public int Count
-        {
-            get { return names.Count; }
-        }
 
         public void Add(string globalName)
         {
@@ -210,7 +195,6 @@ namespace Autodesk.AutoCAD.EditorInput
 
         public bool AllowSpaces { get; set; }
         public string DefaultValue { get; set; }
-        public bool UseDefaultValue { get; set; }
     }
 
     public class PromptKeywordOptions : PromptOptions
@@ -264,8 +248,6 @@ namespace Autodesk.AutoCAD.EditorInput
             : base(message)
         {
         }
-
-        public bool AllowNone { get; set; }
     }
 
     public class PromptOpenFileOptions : PromptOptions
@@ -308,11 +290,6 @@ namespace Autodesk.AutoCAD.EditorInput
         internal Editor(Document document)
         {
             this.document = document;
-        }
-
-        public Document Document
-        {
-            get { return document; }
         }
 
         /// <summary>Writes the prompt and reads one answer; null when the user cancels.</summary>

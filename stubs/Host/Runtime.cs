@@ -67,7 +67,6 @@ namespace Autodesk.AutoCAD.Runtime
         KeyNotFound = 6,
         NullObjectId = 11,
         FileNotFound = 25,
-        UnknownHandle = 33,
         UserBreak = 42,
         WasErased = 84,
         NotApplicable = 87,
@@ -118,16 +117,14 @@ namespace Autodesk.AutoCAD.Runtime
         }
     }
 
-    /// <summary>A runtime class: its name and its DXF name (the type's name in upper case).</summary>
+    /// <summary>A runtime class: its DXF name (the type's name in upper case).</summary>
     public sealed class RXClass
     {
         internal RXClass(Type type)
         {
-            Name = type.Name;
             DxfName = type.Name.ToUpperInvariant();
         }
 
-        public string Name { get; private set; }
         public string DxfName { get; private set; }
     }
 }

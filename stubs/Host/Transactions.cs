@@ -33,11 +33,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             get { return open.Count == 0 ? null : open[open.Count - 1]; }
         }
 
-        public int NumberOfActiveTransactions
-        {
-            get { return open.Count; }
-        }
-
         /// <summary>Ends the transaction; transactions still open inside it are aborted first.</summary>
         internal void End(Transaction transaction)
         {
@@ -60,11 +55,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             this.manager = manager;
             this.outer = outer;
-        }
-
-        public TransactionManager TransactionManager
-        {
-            get { return manager; }
         }
 
         public DBObject GetObject(ObjectId id, OpenMode mode)

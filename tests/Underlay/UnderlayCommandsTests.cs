@@ -165,6 +165,7 @@ namespace Tests.Underlay
             string output = Run(Commands.PdfAdjustCmdLine, all + "CONTRAST\n150\n70\n");
             Run(Commands.PdfAdjustCmdLine, all + "FADE\n60\n");
             string again = Run(Commands.PdfAdjustCmdLine, first.Handle + "\n\n\n");
+            Run(Commands.PdfAdjustCmdLine, all + "MONOCHROME\nYES\n");
 
             Assert.Contains("2 found, 1 were filtered out", output);
             Assert.Contains("Requires an integer between 20 and 100.", output);
@@ -174,8 +175,10 @@ namespace Tests.Underlay
             {
                 Assert.Equal(70, Open<PdfReference>(id).Contrast);
                 Assert.Equal(60, Open<PdfReference>(id).Fade);
+                Assert.True(Open<PdfReference>(id).Monochrome);
             }
             Assert.Equal(UnderlayReference.DefaultContrast, Open<DwfReference>(dwf).Contrast);
+            Assert.False(Open<DwfReference>(dwf).Monochrome);
         }
 
         [Fact]
