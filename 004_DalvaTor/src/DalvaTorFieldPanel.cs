@@ -5,7 +5,7 @@ using System.Collections;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.Text.RegularExpressions;
-using QuadetraConfig;
+using AudConfig;
 
 namespace DalvaTor
 {
@@ -638,7 +638,7 @@ namespace DalvaTor
 				}
 				configData.SetDescLines(id, this.tbDescription.Lines);
 	            // Check whether max len is integer
-	            if(QuadetraCfgStringHelper.IsValidString(this.tbMaxLen.Text) == false)
+	            if(AudCfgStringHelper.IsValidString(this.tbMaxLen.Text) == false)
 	            {
 	                row["maxlen"]   = "";
 	            }
@@ -724,7 +724,7 @@ namespace DalvaTor
 				return DataError.eSuccess;
 			}
 
-            if (QuadetraCfgStringHelper.IsValidString(tbName.Text) == false)
+            if (AudCfgStringHelper.IsValidString(tbName.Text) == false)
             {
                 MessageBox.Show(tbName, "Field name should not be empty or blank string.", "Field Name Error", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 return DataError.eEmptyName;
@@ -775,7 +775,7 @@ namespace DalvaTor
 			// The match value is required only while the box is enabled. It is enabled only when
 			// the selected object has match properties.
 			if (this.tbSapMatchValue.Enabled == true && 
-				QuadetraCfgStringHelper.IsValidString(tbSapMatchValue.Text) == false)
+				AudCfgStringHelper.IsValidString(tbSapMatchValue.Text) == false)
 			{
 				MessageBox.Show("Sap match value should not be empty or blank string when sapMatchProp is set", "Sap Match Value Error");
 				return DataError.eSapMatchValueIsNull;

@@ -21,7 +21,7 @@ namespace DalvaTor
 		
 		public DalvaTorTabPanelController()
 		{
-			if(panel == null)
+			if(panel == null || panel.IsDisposed)
 			{
 				panel = new DalvaTorTabPanel();
 				panel.Dock = DockStyle.Fill;
