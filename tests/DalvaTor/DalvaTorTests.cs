@@ -14,8 +14,8 @@ using Xunit;
 namespace DalvaTorTests
 {
 	/// <summary>
-	/// The DalvaTor wizard run as a user runs it, on the AUD System database and a Project Explorer
-	/// configuration written here into the configuration file (put back after each test).
+	/// The DalvaTor wizard run as a user runs it, on the AUD System database and the sample
+	/// configuration files (003_AudConfig/setup.sh) with the Project Explorer function written here.
 	/// </summary>
 	public class DalvaTorTests : IDisposable
 	{
@@ -31,13 +31,12 @@ namespace DalvaTorTests
 			"<field id=\"URGENT\" name=\"Urgent\" type=\"Boolean\" editable=\"true\" image=\"file:///u.bmp\" sapObject=\"none\"/></section></tab>" +
 			"</config></function>";
 
-		private readonly string configPath = AudCfgPathManager.GlobalPathManager.AudConfigurationXmlPath;
-		private readonly byte[] configBytes;
+		private readonly string configPath = Tests.AudConfig.AudConfigFiles.ConfigurationXml;
 		private readonly List<Form> forms = new List<Form>();
 
 		public DalvaTorTests()
 		{
-			configBytes = File.ReadAllBytes(configPath);
+			Tests.AudConfig.AudConfigFiles.Reset();
 			XmlDocument doc = new XmlDocument();
 			doc.Load(configPath);
 			XmlNode old = doc.SelectSingleNode("//function[@name='ProjectExplorer']");
@@ -54,9 +53,8 @@ namespace DalvaTorTests
 			foreach (Form form in forms)
 				if (!form.IsDisposed)
 					form.Hide();
-			File.WriteAllBytes(configPath, configBytes);
-			AudCfgDataCenter.GlobalDataCenter.ClearData();
 			DalvaTorOdbcProvider.CloseOdbcProvider();
+			Tests.AudConfig.AudConfigFiles.Reset();
 		}
 
 		#region helpers
