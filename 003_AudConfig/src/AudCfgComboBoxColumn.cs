@@ -87,6 +87,11 @@ namespace AudConfig
 
 		protected override object GetColumnValueAtRow(CurrencyManager source, int rowNum)
 		{
+			// The grid also paints the empty row below the last one.
+			if (rowNum >= source.Count)
+			{
+				return DBNull.Value;
+			}
 			return GetDisplayText(base.GetColumnValueAtRow(source, rowNum));
 		}
 

@@ -56,6 +56,11 @@ namespace AudConfig
 		/// </summary>
 		protected override object GetColumnValueAtRow(CurrencyManager source, int rowNum)
 		{
+			// The grid also paints the empty row below the last one.
+			if (rowNum >= source.Count)
+			{
+				return DBNull.Value;
+			}
 			object stored = base.GetColumnValueAtRow(source, rowNum);
 			DataTable values = getValueTable(getVariableName(source, rowNum));
 			if (values != null)

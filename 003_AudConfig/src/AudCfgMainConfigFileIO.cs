@@ -194,10 +194,23 @@ namespace AudConfig {
 			for (int i=0; i<lines.Count; i++) {
 				string line = (string)lines[i];
 				byte[] lineArray = AudCfgMainConfigFileEncoder.Encoder.Encrypt(line);
+				// An encoded byte equal to a line end (0x7F or CR) would split the line on reading;
+				// each Encrypt starts at another offset, and a line that never encodes cleanly is
+				// written plain, which the reader takes as it is.
+				for (int tries = 0; hasLineEnd(lineArray) && tries < 100; tries++) {
+					lineArray = AudCfgMainConfigFileEncoder.Encoder.Encrypt(line);
+				}
+				if (hasLineEnd(lineArray)) {
+					lineArray = AudCfgMainConfigFileEncoder.Encoder.stringToByteArray(line);
+				}
 				byteList.AddRange(lineArray);
 				byteList.Add((byte)0x7F);
 			}
 			return (byte[])byteList.ToArray(typeof(byte));
+		}
+
+		static bool hasLineEnd(byte[] line) {
+			return Array.IndexOf(line, (byte)0x7F) >= 0 || Array.IndexOf(line, (byte)0x0D) >= 0;
 		}
 		#endregion
 		private void deleteBakFile() {

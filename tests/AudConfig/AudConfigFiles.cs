@@ -33,6 +33,20 @@ namespace Tests.AudConfig
             get { return Path.GetDirectoryName(MainCfg.Replace('\\', '/')) + "/Drawings"; }
         }
 
+        /// <summary>The lines of aud.cfg as the part reads them (the encoded ones decoded).</summary>
+        public static string ReadMainCfg()
+        {
+            Clear();
+            AudCfgDataFunction variables = AudCfgDataCenter.GlobalDataCenter.GetFunction("IVariable");
+            System.Text.StringBuilder text = new System.Text.StringBuilder();
+            foreach (System.Xml.XmlNode node in variables.GetNodeListByXPath("/function/variable"))
+            {
+                text.Append(node["securitylevel"].InnerText + node["name"].InnerText + "=" + node["value"].InnerText + "\n");
+            }
+            Clear();
+            return text.ToString();
+        }
+
         public static void Reset()
         {
             Clear();
