@@ -38,8 +38,9 @@ namespace AudConfig
 			int[] widths = AudCfgZoneEditorMeta.Meta.GetAttrWidths(tableName);
 
 			XmlDocument doc = new XmlDocument();
+			// No attributes on the root: the zone editor reads this into a data set named
+			// "function" with the one table "table", and writes it back the same way.
 			XmlElement funcNode = doc.CreateElement("function");
-			funcNode.SetAttribute("name", tableName);
 			doc.AppendChild(funcNode);
 
 			foreach (string line in host.GetZoneEditorSection(tableName))

@@ -56,14 +56,22 @@ namespace Tests.AudConfig
             return delegate(Form form) { fill((T)form); ((Button)form.AcceptButton).PerformClick(); };
         }
 
-        /// <summary>Types a path into a file dialog and presses its Open or Save button.</summary>
+        /// <summary>Types a path into a file dialog (the box beside "File name:") and presses Open or Save.</summary>
         public static Action<Form> File(string path)
         {
             return delegate(Form form)
             {
-                Control name = Find(form, c => c is ComboBox && c.Visible && c.Enabled && c.Name != "dirComboBox" ? c : null);
+                Control label = Find(form, c => c.Text == "File name:" ? c : null);
+                Control name = null;
+                foreach (Control c in label.Parent.Controls)
+                {
+                    if (c.GetType() == typeof(ComboBox) && (name == null || System.Math.Abs(c.Top - label.Top) < System.Math.Abs(name.Top - label.Top)))
+                    {
+                        name = c;
+                    }
+                }
                 name.Text = path;
-                ((Button)Find(form, c => c is Button && (c.Text == "Open" || c.Text == "Save" || c.Text == "&Open" || c.Text == "&Save") ? c : null)).PerformClick();
+                ((Button)Find(form, c => c is Button && (c.Text == "Open" || c.Text == "Save") ? c : null)).PerformClick();
             };
         }
 
