@@ -38,6 +38,8 @@ Port=$PORT
 Database=aud_material
 User=aud
 Password=aud
+# Option 2: an UPDATE reports the rows it matched, as the catalog's data adapter expects.
+Option=2
 
 [AUD System]
 Driver=MariaDB Unicode

@@ -187,15 +187,13 @@ namespace AudConfig
 				command.Transaction = odbcTrans;
 			}
 
+			command.CommandText = "Insert Into AUDMaterialCategory Values(?, ?)";
+			command.Parameters.Add("@Parent", OdbcType.VarChar, 50);
+			command.Parameters.Add("@Child", OdbcType.VarChar, 50);
 			foreach (TreeNode child in node.Nodes)
 			{
 				if(((AudCfgMaterialCategoryTreeNode)child).ContainUdsmatCategoryNode(matCategotyList))
 				{
-					// Parameters are added on every loop pass, so the command gains a new pair
-					// each time through.
-					command.CommandText = "Insert Into AUDMaterialCategory Values(?, ?)";
-					command.Parameters.Add("@Parent", OdbcType.VarChar, 50);
-					command.Parameters.Add("@Child", OdbcType.VarChar, 50);
 					command.Parameters["@Parent"].Value = node.Text;
 					command.Parameters["@Child"].Value = child.Text;
 					command.ExecuteNonQuery();
