@@ -27,6 +27,8 @@ CREATE DATABASE IF NOT EXISTS aud_system;
 CREATE USER IF NOT EXISTS 'aud'@'127.0.0.1' IDENTIFIED BY 'aud';
 GRANT ALL ON aud_material.* TO 'aud'@'127.0.0.1';
 GRANT ALL ON aud_system.* TO 'aud'@'127.0.0.1';
+-- A user without rights on the databases: a DSN that stores it is refused with SQLSTATE 42000.
+CREATE USER IF NOT EXISTS 'norights'@'127.0.0.1' IDENTIFIED BY 'norights';
 USE aud_material;
 SOURCE $ROOT/003_AudConfig/db/aud_material.sql;
 SQL

@@ -33,18 +33,23 @@ namespace Tests.AudConfig
             get { return Path.GetDirectoryName(MainCfg.Replace('\\', '/')) + "/Drawings"; }
         }
 
-        /// <summary>The lines of aud.cfg as the part reads them (the encoded ones decoded).</summary>
+        /// <summary>The lines of a .cfg file after the flag line, decoded as the part reads them.</summary>
+        public static string Lines(string path)
+        {
+            AudCfgMainConfigFileIO file = new AudCfgMainConfigFileIO(path);
+            file.OpenRead();
+            System.Text.StringBuilder text = new System.Text.StringBuilder();
+            for (string line = file.ReadLine(); line != null; line = file.ReadLine())
+            {
+                text.Append(line + "\n");
+            }
+            file.Close();
+            return text.ToString();
+        }
+
         public static string ReadMainCfg()
         {
-            Clear();
-            AudCfgDataFunction variables = AudCfgDataCenter.GlobalDataCenter.GetFunction("IVariable");
-            System.Text.StringBuilder text = new System.Text.StringBuilder();
-            foreach (System.Xml.XmlNode node in variables.GetNodeListByXPath("/function/variable"))
-            {
-                text.Append(node["securitylevel"].InnerText + node["name"].InnerText + "=" + node["value"].InnerText + "\n");
-            }
-            Clear();
-            return text.ToString();
+            return Lines(MainCfg);
         }
 
         public static void Reset()
