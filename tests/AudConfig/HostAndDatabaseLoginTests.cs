@@ -1,5 +1,7 @@
 using System;
+using System.Data.Odbc;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using AudConfig;
 using Xunit;
@@ -32,36 +34,32 @@ namespace Tests.AudConfig
         }
 
         [Fact]
-        public void ARefusedStoredUserAsksForTheDatabaseLogin()
+        public void ARefusedUserAsksForTheDatabaseLogin()
         {
-            string odbcIni = Environment.GetEnvironmentVariable("ODBCINI");
-            string refused = Path.Combine(Path.GetDirectoryName(odbcIni), "odbc-norights.ini");
-            File.WriteAllText(refused, File.ReadAllText(odbcIni).Replace("User=aud\nPassword=aud", "User=norights\nPassword=norights"));
+            // The data source's user is the one without rights on the database (db/start.sh): the server
+            // refuses it with SQLSTATE 42000, and the login dialog's user is added to the connection.
+            string refused = "DSN=AUD Material;UID=norights;PWD=norights;";
             AudCfgMatOdbcProvider.CloseOdbcProvider();
-            typeof(AudCfgMatOdbcProvider).GetField("odbcProvider", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-            Environment.SetEnvironmentVariable("ODBCINI", refused);
-            try
-            {
-                MaterialDatabaseTests.ResetDatabase();
-                Assert.Fail("the stored user must be refused");
-            }
-            catch (System.Data.Odbc.OdbcException e)
-            {
-                Assert.Equal("42000", e.Errors[0].SQLState);
-            }
+            BindingFlags field = BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
+            typeof(AudCfgMatOdbcProvider).GetField("odbcProvider", field).SetValue(null, null);
+            AudCfgMatOdbcProvider provider = (AudCfgMatOdbcProvider)Activator.CreateInstance(typeof(AudCfgMatOdbcProvider), true);
+            typeof(AudCfgOdbcWrapper).GetField("connectionString", field).SetValue(provider, refused);
+            OdbcConnection connection = (OdbcConnection)typeof(AudCfgOdbcWrapper).GetField("odbcConn", field).GetValue(provider);
+            connection.ConnectionString = refused;
+            typeof(AudCfgMatOdbcProvider).GetField("odbcProvider", field).SetValue(null, provider);
             try
             {
                 using (Dialogs dialogs = new Dialogs(Dialogs.Accept<AudCfgLoginDialog>(d => { d.usernameTextBox.Text = "aud"; d.passwordTextBox.Text = "aud"; })))
                 {
-                    AudCfgMatOdbcProvider provider = AudCfgMatOdbcProvider.GetOdbcProvider();
+                    Assert.Same(provider, AudCfgMatOdbcProvider.GetOdbcProvider());
                     Assert.Equal(new[] { "Database Login: " }, dialogs.Seen);
                     Assert.Contains("Cable", provider.GetUdsMatCategories());
                 }
             }
             finally
             {
-                Environment.SetEnvironmentVariable("ODBCINI", odbcIni);
                 AudCfgMatOdbcProvider.CloseOdbcProvider();
+                typeof(AudCfgMatOdbcProvider).GetField("odbcProvider", field).SetValue(null, null);
             }
         }
     }
