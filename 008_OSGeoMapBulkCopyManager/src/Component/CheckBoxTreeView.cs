@@ -154,17 +154,19 @@ namespace OSGeo.Map.BulkCopyManager
             }
         }
 
+        /// <summary>
+        /// Draws each label: gray when partly checked, highlighted when selected.
+        /// </summary>
         protected override void OnDrawNode(DrawTreeNodeEventArgs e)
         {
             CheckBoxTreeNode node = e.Node as CheckBoxTreeNode;
-            if (node == null || node.State != CheckBoxTreeNode.CheckState.PatialChecked || e.Bounds.IsEmpty)
+            if (!e.Bounds.IsEmpty)
             {
-                e.DrawDefault = true;
-            }
-            else
-            {
-                e.Graphics.FillRectangle(SystemBrushes.Window, e.Bounds);
-                TextRenderer.DrawText(e.Graphics, node.Text, Font, e.Bounds, SystemColors.GrayText, TextFormatFlags.VerticalCenter);
+                bool selected = (e.State & TreeNodeStates.Selected) != 0;
+                Color fore = selected ? SystemColors.HighlightText :
+                    node != null && node.State == CheckBoxTreeNode.CheckState.PatialChecked ? SystemColors.GrayText : ForeColor;
+                e.Graphics.FillRectangle(selected ? SystemBrushes.Highlight : SystemBrushes.Window, e.Bounds);
+                TextRenderer.DrawText(e.Graphics, e.Node.Text, Font, e.Bounds, fore, TextFormatFlags.VerticalCenter);
             }
             base.OnDrawNode(e);
         }

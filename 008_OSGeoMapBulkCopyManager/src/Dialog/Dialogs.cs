@@ -19,7 +19,7 @@ namespace OSGeo.Map.BulkCopyManager.Dialog
             MaximizeBox = false;
             MinimizeBox = false;
             ShowInTaskbar = false;
-            StartPosition = FormStartPosition.CenterParent;
+            StartPosition = FormStartPosition.CenterScreen;
             ClientSize = new Size(380, 130);
             message.Text = text;
             message.SetBounds(12, 12, 356, 56);
@@ -76,7 +76,6 @@ namespace OSGeo.Map.BulkCopyManager.Dialog
         public BulkCopyProgressDialog()
             : base(LocalizedStrings.GetString("Progress.Title"), LocalizedStrings.GetString("Progress.Preparing"))
         {
-            StartPosition = FormStartPosition.CenterScreen;
             ControlBox = false;
             progress.SetBounds(12, 68, 356, 20);
             Controls.Add(progress);
