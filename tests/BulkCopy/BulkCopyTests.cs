@@ -332,6 +332,7 @@ namespace Tests.BulkCopy
             }).File(mapping, "Save").Answer("OK").Answer("OK").On<BulkCopyForm>(f => FormDriver.Click(f, "Close"));
             Open();
             Assert.Contains("Target=\"Lots\"", saved);
+            Assert.Contains("Options=\"1\"", saved);
             Assert.Equal(CheckBoxTreeNode.CheckState.Checked, loadedState);
             Assert.Equal("Lots", loadedName);
             Assert.True(loadedOption);
