@@ -20,7 +20,6 @@ namespace Tests.BulkCopy
     /// </summary>
     public sealed class BulkCopyTests : IDisposable
     {
-        private static bool initialized;
         private readonly string folder = Path.Combine(Path.GetTempPath(), "bulkcopy-" + Guid.NewGuid().ToString("N"));
         private readonly StringWriter output = new StringWriter();
         private readonly TextWriter console = Console.Out;
@@ -40,11 +39,6 @@ namespace Tests.BulkCopy
             }
             Console.SetOut(output);
             HostApplication.DocumentManager.New();
-            if (!initialized)
-            {
-                new BulkCopyApplication().Initialize();
-                initialized = true;
-            }
         }
 
         public void Dispose()
