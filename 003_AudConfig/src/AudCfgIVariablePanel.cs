@@ -99,9 +99,11 @@ namespace AudConfig
 				dataView = new DataView(table);
 				dataView.AllowNew = false;
 				dataView.AllowDelete = false;
-				dataGrid1.SetDataBinding(dataView, null);
 			}
+			// Bound again after the filter is set, so the grid counts the filtered rows.
 			setRowFilter();
+			dataGrid1.SetDataBinding(null, null);
+			dataGrid1.SetDataBinding(dataView, null);
 			return true;
 		}
 
