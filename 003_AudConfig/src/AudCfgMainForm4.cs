@@ -741,7 +741,14 @@ namespace AudConfig
         /// </summary>
         private void propagateSecurityLevelChange()
         {
-            // Only the current configuration set is updated here.
+            // The current set goes last, since it sets the toolbar's Import/Export buttons.
+            foreach ( AudCfgConfigSet configSet in configSets )
+            {
+                if ( configSet != curConfigSet )
+                {
+                    configSet.UpdateSecurityLevel();
+                }
+            }
             curConfigSet.UpdateSecurityLevel();
         }
 

@@ -217,7 +217,7 @@ namespace AudConfig
 						view.Dock = DockStyle.Fill;
 						this.tabControl1.TabPages.Add(newPage);
 					}
-					AudCfgProgressReporter.GlobalReporter.StartProgress("Creating zone editor table view completed.");
+					AudCfgProgressReporter.GlobalReporter.EndProgress("Creating zone editor table view completed.");
 				}
 			}
 		}

@@ -95,6 +95,18 @@ namespace Tests.AudConfig
                 }
                 Assert.Equal(7, AudCfgSecurityManager.GlobalManager.LoginLevel);
                 Assert.Equal("7", combo.Text);
+
+                // Lowering the level on a job's tab hides the panel shown on the main tab too.
+                Control cable = session.Select<Control>("Zone Editor", "Underground Cable");
+                Assert.True(cable.Visible);
+                string job = System.IO.Path.Combine(AudConfigFiles.Drawings, "job4.cfg");
+                System.IO.File.WriteAllText(job, "IntelliCADD configuration file.\r\n");
+                session.Form.OpenJobConfigFile(job);
+                combo.SelectedItem = "3";
+                session.Click("securityCombo_SelectionChangeCommitted");
+                Dialogs.Field<TabControl>(session.Form, "cfgSetTabControl").SelectedIndex = 0;
+                Application.DoEvents();
+                Assert.False(cable.Visible);
             }
         }
     }
