@@ -3,14 +3,13 @@
 // method whose [CommandMethod] global name matches (case-insensitive), until the end of input. The host's own
 // commands (in acmgd) are found the same way. Prompt answers are the lines that follow a command. A command
 // whose [FileExistsCondition] names a host module is available where that file lies beside this program or
-// where the stand-in's own readers do that module's work. The pick-first set lasts until the end of the next
-// command, and a command not flagged UsePickSet starts without it.
+// where the stand-in's own readers do that module's work.
+// The editor keeps the last selection as the pick-first set.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Runtime;
 
@@ -38,14 +37,7 @@ namespace CadHost
                     Console.WriteLine(name);
                     MethodInfo method;
                     if (commands.TryGetValue(name, out method))
-                    {
-                        var editor = Application.DocumentManager.MdiActiveDocument.Editor;
-                        if (!CommandTable.UsesPickSet(method, name))
-                            editor.SetImpliedSelection(new ObjectId[0]);
                         CommandTable.Run(method);
-                        if (!name.Equals("SELECT", StringComparison.OrdinalIgnoreCase))
-                            editor.SetImpliedSelection(new ObjectId[0]);
-                    }
                     else
                         Console.WriteLine("Unknown command \"" + name.ToUpperInvariant() + "\".");
                 }
@@ -80,13 +72,6 @@ namespace CadHost
                     && !UnderlayHost.ReaderModules.Contains(condition.FileName, StringComparer.OrdinalIgnoreCase))
                     return false;
             return true;
-        }
-
-        /// <summary>True when the command of that name is flagged UsePickSet.</summary>
-        public static bool UsesPickSet(MethodInfo method, string globalName)
-        {
-            return method.GetCustomAttributes(typeof(CommandMethodAttribute), false).Cast<CommandMethodAttribute>()
-                .Any(a => a.GlobalName.Equals(globalName, StringComparison.OrdinalIgnoreCase) && (a.Flags & CommandFlags.UsePickSet) != 0);
         }
 
         public static void InitializeApplications(Assembly assembly)

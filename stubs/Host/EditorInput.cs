@@ -416,7 +416,10 @@ namespace Autodesk.AutoCAD.EditorInput
                     return new PromptEntityResult(PromptStatus.None, ObjectId.Null);
                 ObjectId id = FindEntity(answer);
                 if (!id.IsNull)
+                {
+                    impliedSelection = new[] { id };
                     return new PromptEntityResult(PromptStatus.OK, id);
+                }
             }
         }
 
@@ -446,7 +449,8 @@ namespace Autodesk.AutoCAD.EditorInput
             WriteMessage(ids.Count + " found" + (refused > 0 ? ", " + refused + " were filtered out" : "") + "\n");
             if (ids.Count == 0)
                 return new PromptSelectionResult(PromptStatus.Error, null);
-            return new PromptSelectionResult(PromptStatus.OK, new SelectionSet(ids.ToArray()));
+            impliedSelection = ids.ToArray();
+            return new PromptSelectionResult(PromptStatus.OK, new SelectionSet(impliedSelection));
         }
 
         public PromptSelectionResult GetSelection(PromptSelectionOptions options)
@@ -454,17 +458,12 @@ namespace Autodesk.AutoCAD.EditorInput
             return GetSelection(options, null);
         }
 
-        /// <summary>The pick-first set: the objects selected before the command started.</summary>
+        /// <summary>The pick-first set: the objects of the last selection.</summary>
         public PromptSelectionResult SelectImplied()
         {
             if (impliedSelection.Length == 0)
                 return new PromptSelectionResult(PromptStatus.Error, null);
             return new PromptSelectionResult(PromptStatus.OK, new SelectionSet(impliedSelection));
-        }
-
-        public void SetImpliedSelection(ObjectId[] selectedObjects)
-        {
-            impliedSelection = (ObjectId[])selectedObjects.Clone();
         }
 
         public void WriteMessage(string message)

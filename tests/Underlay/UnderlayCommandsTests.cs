@@ -135,21 +135,22 @@ namespace Tests.Underlay
         }
 
         [Fact]
-        public void PickFirstSetIsUsedOnlyWithOneUnderlayOfTheExactType()
+        public void TheLastSelectionIsUsedOnlyWhenItIsOneUnderlayOfTheExactType()
         {
             string folder = NewDrawing();
-            ObjectId pdf = AttachFromCommandLine(Commands.PdfAttachCmdLine, Path.Combine(folder, "details.pdf") + "\n\n0,0\n\n\n");
-            Editor editor = Application.DocumentManager.MdiActiveDocument.Editor;
+            string attach = Path.Combine(folder, "details.pdf") + "\n\n0,0\n\n\n";
+            ObjectId pdf = AttachFromCommandLine(Commands.PdfAttachCmdLine, attach);
+            ObjectId second = AttachFromCommandLine(Commands.PdfAttachCmdLine, attach);
 
-            editor.SetImpliedSelection(new[] { pdf });
-            Run(Commands.PdfClip, "off\n");
-            editor.SetImpliedSelection(new[] { pdf, pdf });
-            string twice = Run(Commands.PdfClip, "*cancel*\n");
-            editor.SetImpliedSelection(new[] { pdf });
+            Run(Commands.PdfClip, pdf.Handle + "\noff\n");
+            string implied = Run(Commands.PdfClip, "off\n");
             string otherType = Run(Commands.DwfClip, "*cancel*\n");
+            Run(Commands.PdfAdjustCmdLine, pdf.Handle + " " + second.Handle + "\n*cancel*\n");
+            string twice = Run(Commands.PdfClip, "*cancel*\n");
 
-            Assert.Contains("Only one underlay can be selected.", twice);
+            Assert.DoesNotContain("Select PDF underlay to clip", implied);
             Assert.Contains("The object selected is not a DWF underlay.", otherType);
+            Assert.Contains("Only one underlay can be selected.", twice);
         }
 
         [Fact]
