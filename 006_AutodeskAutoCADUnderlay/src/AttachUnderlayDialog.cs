@@ -19,6 +19,7 @@ namespace Autodesk.AutoCAD.Underlay
     {
         private UnderlayHost m_host;
         private UnderlayItem[] m_items;
+        private string m_itemsFile;
         private UnderlayFileDescriptor m_desc;
         private UnderlayAttachDlgParameters m_result;
         private UnderlayAttachDlgSettings m_settings;
@@ -50,7 +51,7 @@ namespace Autodesk.AutoCAD.Underlay
 
         public string IncomingFile
         {
-            set { m_fileText.Text = value; }
+            set { m_fileText.Text = value; m_itemsFile = Path.GetFullPath(value); }
         }
 
         public UnderlayAttachDlgParameters Result
@@ -169,6 +170,7 @@ namespace Autodesk.AutoCAD.Underlay
                 if (items != null)
                 {
                     m_fileText.Text = openDialog.FileName;
+                    m_itemsFile = Path.GetFullPath(openDialog.FileName);
                     m_items = items;
                     FillItems();
                 }
@@ -190,6 +192,18 @@ namespace Autodesk.AutoCAD.Underlay
 
             string fileName = m_fileText.Text.Trim();
             string filePath = Path.GetFullPath(fileName);
+            if (filePath != m_itemsFile)
+            {
+                // Another file was typed in the box: list its items, to choose one of them.
+                UnderlayItem[] items = GetSheets(fileName, m_host, m_desc, false, true);
+                if (items != null)
+                {
+                    m_itemsFile = filePath;
+                    m_items = items;
+                    FillItems();
+                }
+                return;
+            }
             UnderlayItem item = m_items[m_itemList.SelectedIndex];
             string key = StoreDefinition(fileName, filePath, item);
 

@@ -192,13 +192,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
     }
 
     /// <summary>
-    /// An object of the drawing. Once added to a database it has an id; Dispose then leaves it in the
-    /// database, while Dispose on an object that was never added discards it.
+    /// An object of the drawing. Once added to a database it has an id; Dispose leaves it in the database.
     /// </summary>
     public abstract class DBObject : RXObject
     {
         public ObjectId ObjectId { get; internal set; }
-        public ObjectId OwnerId { get; internal set; }
 
         public Handle Handle
         {
@@ -208,14 +206,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Database Database
         {
             get { return ObjectId.Database; }
-        }
-
-        public bool IsDisposed { get; private set; }
-
-        public override void Dispose()
-        {
-            if (ObjectId.IsNull)
-                IsDisposed = true;
         }
 
         /// <summary>The object's main properties, as the stand-in reports them.</summary>
@@ -272,11 +262,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private SortedDictionary<string, ObjectId> entries = new SortedDictionary<string, ObjectId>(StringComparer.OrdinalIgnoreCase);
 
-        public int Count
-        {
-            get { return entries.Count; }
-        }
-
         public bool Contains(string key)
         {
             return entries.ContainsKey(key);
@@ -294,7 +279,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId SetAt(string key, DBObject value)
         {
             ObjectId id = value.ObjectId.IsNull ? Database.AddObject(value) : value.ObjectId;
-            value.OwnerId = ObjectId;
             entries[key] = id;
             return id;
         }
@@ -341,7 +325,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId AppendEntity(Entity entity)
         {
             ObjectId id = Database.AddObject(entity);
-            entity.OwnerId = ObjectId;
             entities.Add(id);
             return id;
         }

@@ -199,11 +199,6 @@ namespace Autodesk.AutoCAD.EditorInput
 
     public class PromptKeywordOptions : PromptOptions
     {
-        public PromptKeywordOptions(string message)
-            : base(message)
-        {
-        }
-
         public PromptKeywordOptions(string message, string globalKeywords)
             : base(message)
         {
@@ -439,7 +434,7 @@ namespace Autodesk.AutoCAD.EditorInput
                 ObjectId id = FindEntity(handle);
                 if (id.IsNull || ids.Contains(id))
                     continue;
-                if (filter != null && !filter.Accepts(document.Database.GetObject(id)))
+                if (!filter.Accepts(document.Database.GetObject(id)))
                     refused++;
                 else
                     ids.Add(id);
@@ -451,11 +446,6 @@ namespace Autodesk.AutoCAD.EditorInput
                 return new PromptSelectionResult(PromptStatus.Error, null);
             impliedSelection = ids.ToArray();
             return new PromptSelectionResult(PromptStatus.OK, new SelectionSet(impliedSelection));
-        }
-
-        public PromptSelectionResult GetSelection(PromptSelectionOptions options)
-        {
-            return GetSelection(options, null);
         }
 
         /// <summary>The pick-first set: the objects of the last selection.</summary>

@@ -3,52 +3,17 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Text;
 using System.Text.RegularExpressions;
 
 namespace Autodesk.AutoCAD.Internal
 {
     public static class Utils
     {
-        /// <summary>
-        /// Matches a text against a wildcard pattern, ignoring case: * any characters, ? one character,
-        /// # a digit, @ a letter, [...] one of a set, a leading ~ negates, commas separate alternatives
-        /// and a back quote takes the next character literally.
-        /// </summary>
+        /// <summary>Matches a text against a wildcard pattern, ignoring case: * any characters, ? one character.</summary>
         public static bool WcMatch(string text, string pattern)
         {
-            foreach (string alternative in pattern.Split(','))
-            {
-                bool negate = alternative.StartsWith("~", StringComparison.Ordinal) && alternative.Length > 1;
-                var regex = new StringBuilder("^");
-                string body = negate ? alternative.Substring(1) : alternative;
-                for (int i = 0; i < body.Length; i++)
-                {
-                    char c = body[i];
-                    if (c == '`' && i + 1 < body.Length)
-                        regex.Append(Regex.Escape(body[++i].ToString()));
-                    else if (c == '*')
-                        regex.Append(".*");
-                    else if (c == '?')
-                        regex.Append('.');
-                    else if (c == '#')
-                        regex.Append("[0-9]");
-                    else if (c == '@')
-                        regex.Append("[A-Za-z]");
-                    else if (c == '[' && body.IndexOf(']', i + 1) > i + 1)
-                    {
-                        int end = body.IndexOf(']', i + 1);
-                        string set = body.Substring(i + 1, end - i - 1);
-                        regex.Append(set.StartsWith("~", StringComparison.Ordinal) ? "[^" + Regex.Escape(set.Substring(1)) + "]" : "[" + Regex.Escape(set) + "]");
-                        i = end;
-                    }
-                    else
-                        regex.Append(Regex.Escape(c.ToString()));
-                }
-                if (Regex.IsMatch(text, regex.Append('$').ToString(), RegexOptions.IgnoreCase | RegexOptions.Singleline) != negate)
-                    return true;
-            }
-            return false;
+            string regex = "^" + Regex.Escape(pattern).Replace(@"\*", ".*").Replace(@"\?", ".") + "$";
+            return Regex.IsMatch(text, regex, RegexOptions.IgnoreCase | RegexOptions.Singleline);
         }
 
         /// <summary>The host switches to its text window; the stand-in's command line is always shown.</summary>
