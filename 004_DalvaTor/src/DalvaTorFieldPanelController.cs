@@ -17,7 +17,7 @@ namespace DalvaTor
 		#region constructor
 		public DalvaTorFieldPanelController():base()
 		{
-			if(panel == null || panel.IsDisposed)
+			if(panel == null)
 			{
 				panel = new DalvaTorFieldPanel();
 				panel.Dock = DockStyle.Fill;

@@ -5,14 +5,14 @@ namespace DalvaTor
 	public class DalvaTorProjectPanelController : DalvaTorPanelController
 	{
 		/// <summary>
-		/// Every project controller shares this one panel. It is created once (again when a closed
-		/// wizard has disposed it), docked to fill and kept hidden until a controller shows it.
+		/// Every project controller shares this one panel. It is created once, docked to fill and
+		/// kept hidden until a controller shows it.
 		/// </summary>
 		static DalvaTorEditPanel panel = null;
 
 		public DalvaTorProjectPanelController()
 		{
-			if (panel == null || panel.IsDisposed)
+			if (panel == null)
 			{
 				panel = new DalvaTorProjectPanel();
 				panel.Dock = DockStyle.Fill;

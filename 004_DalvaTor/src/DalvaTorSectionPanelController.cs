@@ -6,14 +6,14 @@ namespace DalvaTor
 	public class DalvaTorSectionPanelController : DalvaTorPanelController
 	{
 		/// <summary>
-		/// Every section controller shares this one panel. It is created once (again when a closed
-		/// wizard has disposed it), docked to fill and kept hidden until a controller shows it.
+		/// Every section controller shares this one panel. It is created once, docked to fill and
+		/// kept hidden until a controller shows it.
 		/// </summary>
 		static DalvaTorEditPanel panel = null;
 
 		public DalvaTorSectionPanelController()
 		{
-			if (panel == null || panel.IsDisposed)
+			if (panel == null)
 			{
 				panel = new DalvaTorSectionPanel();
 				panel.Dock = DockStyle.Fill;

@@ -21,7 +21,7 @@ namespace DalvaTor
 		
 		public DalvaTorTabPanelController()
 		{
-			if(panel == null || panel.IsDisposed)
+			if(panel == null)
 			{
 				panel = new DalvaTorTabPanel();
 				panel.Dock = DockStyle.Fill;

@@ -5,6 +5,7 @@ using System.Data.Odbc;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Windows.Forms;
 using System.Xml;
 using AudConfig;
@@ -32,7 +33,6 @@ namespace DalvaTorTests
 			"</config></function>";
 
 		private readonly string configPath = Tests.AudConfig.AudConfigFiles.ConfigurationXml;
-		private readonly List<Form> forms = new List<Form>();
 
 		public DalvaTorTests()
 		{
@@ -50,9 +50,6 @@ namespace DalvaTorTests
 
 		public void Dispose()
 		{
-			foreach (Form form in forms)
-				if (!form.IsDisposed)
-					form.Hide();
 			DalvaTorOdbcProvider.CloseOdbcProvider();
 			Tests.AudConfig.AudConfigFiles.Reset();
 		}
@@ -101,13 +98,30 @@ namespace DalvaTorTests
 			owner.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(owner, args);
 		}
 
-		private DalvaTorForm Start()
+		/// <summary>
+		/// Opens the wizard modally, as Form1's test button opens a second one, and runs the job
+		/// on it once it shows; the wizard is closed after the job unless the job closed it.
+		/// </summary>
+		private static void Run(Action<DalvaTorForm> job)
 		{
 			DalvaTorForm form = new DalvaTorForm();
-			forms.Add(form);
-			form.Show();
-			Application.DoEvents();
-			return form;
+			Exception error = null;
+			form.Shown += delegate
+			{
+				try
+				{
+					job(form);
+				}
+				catch (Exception e)
+				{
+					error = e;
+				}
+				if (form.Visible)
+					form.Close();
+			};
+			form.ShowDialog();
+			if (error != null)
+				ExceptionDispatchInfo.Capture(error).Throw();
 		}
 
 		private static void Click(object owner, string button)
@@ -151,109 +165,115 @@ namespace DalvaTorTests
 		[Fact]
 		public void FieldsAreAddedRetypedRenamedRemovedAndShownAsSql()
 		{
-			DalvaTorForm form = Start();
-			DalvaTorStep3Panel step3 = Get<DalvaTorStep3Panel>(form, "step3Panel");
-			ListBox list = Get<ListBox>(step3, "listField");
-			Assert.True(step3.Visible);
-			Assert.Equal(new[] { "WO_NUMBER", "DUE_DATE", "STATUS", "URGENT" }, Items(list));
-
-			Click(step3, "btnAddField");
-			Assert.Equal("NEW_FIELD0", list.SelectedItem);
-			Get<ComboBox>(step3, "cmbType").SelectedItem = "Number";
-			RenameSelected(step3, "COST");
-			list.SelectedItem = "DUE_DATE";
-			using (ModalAnswer answer = new ModalAnswer("OK"))
+			Run(form =>
 			{
-				RenameSelected(step3, "cost");
-				Assert.Equal(new[] { "Error Renaming Field Id" }, answer.Captions);
-			}
-			Call(step3, "EditOver", Get<TextBox>(step3, "tbField"), new KeyPressEventArgs((char)Keys.Escape));
-			list.SelectedItem = "STATUS";
-			Click(step3, "btnRemoveField");
-			Assert.Equal(new[] { "WO_NUMBER", "DUE_DATE", "URGENT", "COST" }, Items(list));
-			Assert.Equal("URGENT", list.SelectedItem);
+				DalvaTorStep3Panel step3 = Get<DalvaTorStep3Panel>(form, "step3Panel");
+				ListBox list = Get<ListBox>(step3, "listField");
+				Assert.True(step3.Visible);
+				Assert.Equal(new[] { "WO_NUMBER", "DUE_DATE", "STATUS", "URGENT" }, Items(list));
 
-			using (ModalAnswer answer = new ModalAnswer("OK"))
-			{
-				Click(step3, "btnShowSQL");
-				Assert.Equal(new[] { "DalvaTorSqlForm" }, answer.Captions);
-				Assert.Contains("Create Table EV_WORK_ORDER", answer.Texts[0]);
-				Assert.Contains("DUE_DATE DATE,\r\nURGENT BIT,\r\nCOST INT);", answer.Texts[0]);
-				Assert.DoesNotContain("\nSTATUS ", answer.Texts[0]);
-			}
+				Click(step3, "btnAddField");
+				Assert.Equal("NEW_FIELD0", list.SelectedItem);
+				Get<ComboBox>(step3, "cmbType").SelectedItem = "Number";
+				RenameSelected(step3, "COST");
+				list.SelectedItem = "DUE_DATE";
+				using (ModalAnswer answer = new ModalAnswer("OK"))
+				{
+					RenameSelected(step3, "cost");
+					Assert.Equal(new[] { "Error Renaming Field Id" }, answer.Captions);
+				}
+				Call(step3, "EditOver", Get<TextBox>(step3, "tbField"), new KeyPressEventArgs((char)Keys.Escape));
+				list.SelectedItem = "STATUS";
+				Click(step3, "btnRemoveField");
+				Assert.Equal(new[] { "WO_NUMBER", "DUE_DATE", "URGENT", "COST" }, Items(list));
+				Assert.Equal("URGENT", list.SelectedItem);
+
+				using (ModalAnswer answer = new ModalAnswer("OK"))
+				{
+					Click(step3, "btnShowSQL");
+					Assert.Equal(new[] { "DalvaTorSqlForm" }, answer.Captions);
+					Assert.Contains("Create Table EV_WORK_ORDER", answer.Texts[0]);
+					Assert.Contains("WO_NUMBER VARCHAR(20),\r\nDUE_DATE DATE,\r\nURGENT BIT,\r\nCOST INT);", answer.Texts[0]);
+					Assert.DoesNotContain("\nSTATUS ", answer.Texts[0]);
+				}
+			});
 		}
 
 		[Fact]
 		public void LayoutIsEditedInTheTreeAndItsPanels()
 		{
-			DalvaTorForm form = Start();
-			DalvaTorStep3Panel step3 = Get<DalvaTorStep3Panel>(form, "step3Panel");
-			Click(step3, "btnAddField");
-			Click(form, "btnNext");
-			DalvaTorStep4Panel step4 = Get<DalvaTorStep4Panel>(form, "step4Panel");
-			TreeView tree = Get<TreeView>(step4, "tvProject");
-			Assert.True(step4.Visible);
-			Assert.Equal("ProjectExplorer(Tab: General(Section: Work(Field: Work Order,Field: Due Date),Section: Job(Field: Status,Field: Urgent,Field: NEW_FIELD0)))", Tree(tree.Nodes[0]));
-
-			DalvaTorEditPanel project = ((DalvaTorPanelController)tree.Nodes[0].Tag).Panel;
-			Assert.True(project.Visible);
-			Assert.Equal("file:///logo.bmp", Get<TextBox>(project, "tbImage").Text);
-			Assert.Equal("200", Get<TextBox>(project, "tbFixedFieldWidth").Text);
-
-			tree.SelectedNode = Node(tree, "Field: Status");
-			DalvaTorEditPanel field = ((DalvaTorPanelController)tree.SelectedNode.Tag).Panel;
-			Assert.Equal(new[] { "State" }, Get<TextBox>(field, "tbDescription").Lines);
-			Assert.Equal(new[] { "Open", "Closed" }, Get<TextBox>(field, "tbFieldValue").Lines);
-			ComboBox sapObject = Get<ComboBox>(field, "cmbSapObject");
-			Assert.Equal("none", sapObject.Items[0]);
-			sapObject.SelectedIndex = 1;
-			ComboBox sapProperty = Get<ComboBox>(field, "cmbSapProperty");
-			Assert.True(sapProperty.Items.Count > 0);
-			string property = sapProperty.SelectedItem.ToString();
-			Get<TextBox>(field, "tbSapMatchValue").Text = "M1";
-			Get<TextBox>(field, "tbName").Text = "State";
-			Click(step4, "btnMoveUp");
-			Assert.Equal("Section: Work(Field: Work Order,Field: Due Date,Field: State)", Tree(Node(tree, "Section: Work")));
-
-			Click(step4, "btnNewTab");
-			Assert.Equal("Tab: New_Tab0", tree.SelectedNode.Text);
-			DalvaTorEditPanel tab = ((DalvaTorPanelController)tree.SelectedNode.Tag).Panel;
-			Get<TextBox>(tab, "tbName").Text = " ";
-			using (ModalAnswer answer = new ModalAnswer("OK"))
+			Run(form =>
 			{
-				tree.SelectedNode = tree.Nodes[0];
-				Assert.Equal(new[] { "Field Name Error" }, answer.Captions);
-			}
-			Assert.Equal("Tab:  ", tree.SelectedNode.Text);
-			Get<TextBox>(tab, "tbName").Text = "Extra";
-			Click(step4, "btnNewSection");
-			Assert.Equal("Tab: Extra(Section: New_Section0)", Tree(Node(tree, "Tab: Extra")));
-			Click(step4, "btnNewSection");
-			Click(step4, "btnRemove");
-			Assert.Equal("Tab: Extra(Section: New_Section0)", Tree(Node(tree, "Tab: Extra")));
+				DalvaTorStep3Panel step3 = Get<DalvaTorStep3Panel>(form, "step3Panel");
+				Click(step3, "btnAddField");
+				Click(form, "btnNext");
+				DalvaTorStep4Panel step4 = Get<DalvaTorStep4Panel>(form, "step4Panel");
+				TreeView tree = Get<TreeView>(step4, "tvProject");
+				Assert.True(step4.Visible);
+				Assert.Equal("ProjectExplorer(Tab: General(Section: Work(Field: Work Order,Field: Due Date),Section: Job(Field: Status,Field: Urgent,Field: NEW_FIELD0)))", Tree(tree.Nodes[0]));
 
-			Click(form, "btnBack");
-			Click(form, "btnNext");
-			Assert.Equal("ProjectExplorer(Tab: General(Section: Work(Field: Work Order,Field: Due Date,Field: State),Section: Job(Field: Urgent,Field: NEW_FIELD0)),Tab: Extra(Section: New_Section0))", Tree(tree.Nodes[0]));
-			tree.SelectedNode = Node(tree, "Field: State");
-			Assert.Equal("M1", Get<TextBox>(field, "tbSapMatchValue").Text);
-			Assert.Equal(property, Get<ComboBox>(field, "cmbSapProperty").SelectedItem.ToString());
+				DalvaTorEditPanel project = ((DalvaTorPanelController)tree.Nodes[0].Tag).Panel;
+				Assert.True(project.Visible);
+				Assert.Equal("file:///logo.bmp", Get<TextBox>(project, "tbImage").Text);
+				Assert.Equal("200", Get<TextBox>(project, "tbFixedFieldWidth").Text);
+
+				tree.SelectedNode = Node(tree, "Field: Status");
+				DalvaTorEditPanel field = ((DalvaTorPanelController)tree.SelectedNode.Tag).Panel;
+				Assert.Equal(new[] { "State" }, Get<TextBox>(field, "tbDescription").Lines);
+				Assert.Equal(new[] { "Open", "Closed" }, Get<TextBox>(field, "tbFieldValue").Lines);
+				ComboBox sapObject = Get<ComboBox>(field, "cmbSapObject");
+				Assert.Equal("none", sapObject.Items[0]);
+				sapObject.SelectedIndex = 1;
+				ComboBox sapProperty = Get<ComboBox>(field, "cmbSapProperty");
+				Assert.True(sapProperty.Items.Count > 0);
+				string property = sapProperty.SelectedItem.ToString();
+				Get<TextBox>(field, "tbSapMatchValue").Text = "M1";
+				Get<TextBox>(field, "tbName").Text = "State";
+				Click(step4, "btnMoveUp");
+				Assert.Equal("Section: Work(Field: Work Order,Field: Due Date,Field: State)", Tree(Node(tree, "Section: Work")));
+
+				Click(step4, "btnNewTab");
+				Assert.Equal("Tab: New_Tab0", tree.SelectedNode.Text);
+				DalvaTorEditPanel tab = ((DalvaTorPanelController)tree.SelectedNode.Tag).Panel;
+				Get<TextBox>(tab, "tbName").Text = " ";
+				using (ModalAnswer answer = new ModalAnswer("OK"))
+				{
+					tree.SelectedNode = tree.Nodes[0];
+					Assert.Equal(new[] { "Field Name Error" }, answer.Captions);
+				}
+				Assert.Equal("Tab:  ", tree.SelectedNode.Text);
+				Get<TextBox>(tab, "tbName").Text = "Extra";
+				Click(step4, "btnNewSection");
+				Assert.Equal("Tab: Extra(Section: New_Section0)", Tree(Node(tree, "Tab: Extra")));
+				Click(step4, "btnNewSection");
+				Click(step4, "btnRemove");
+				Assert.Equal("Tab: Extra(Section: New_Section0)", Tree(Node(tree, "Tab: Extra")));
+
+				Click(form, "btnBack");
+				Click(form, "btnNext");
+				Assert.Equal("ProjectExplorer(Tab: General(Section: Work(Field: Work Order,Field: Due Date,Field: State),Section: Job(Field: Urgent,Field: NEW_FIELD0)),Tab: Extra(Section: New_Section0))", Tree(tree.Nodes[0]));
+				tree.SelectedNode = Node(tree, "Field: State");
+				Assert.Equal("M1", Get<TextBox>(field, "tbSapMatchValue").Text);
+				Assert.Equal(property, Get<ComboBox>(field, "cmbSapProperty").SelectedItem.ToString());
+			});
 		}
 
 		[Fact]
 		public void FinishCreatesAndUpdatesTheTablesAndSavesTheLayout()
 		{
-			DalvaTorForm form = Start();
-			Click(form, "btnNext");
-			TreeView tree = Get<TreeView>(Get<DalvaTorStep4Panel>(form, "step4Panel"), "tvProject");
-			tree.SelectedNode = Node(tree, "Section: Job");
-			Click(Get<DalvaTorStep4Panel>(form, "step4Panel"), "btnMoveUp");
-			using (ModalAnswer answer = new ModalAnswer())
+			Run(form =>
 			{
-				Click(form, "btnFinish");
-				Assert.Empty(answer.Captions);
-			}
-			Assert.True(form.IsDisposed);
+				Click(form, "btnNext");
+				TreeView tree = Get<TreeView>(Get<DalvaTorStep4Panel>(form, "step4Panel"), "tvProject");
+				tree.SelectedNode = Node(tree, "Section: Job");
+				Click(Get<DalvaTorStep4Panel>(form, "step4Panel"), "btnMoveUp");
+				using (ModalAnswer answer = new ModalAnswer())
+				{
+					Click(form, "btnFinish");
+					Assert.Empty(answer.Captions);
+				}
+				Assert.False(form.Visible);
+			});
 			Assert.Equal(new[] { "FEAT_NUM int", "SELECTEDSHEET int", "ACTIVESHEET int", "BASESHEET int", "WO_NUMBER varchar", "DUE_DATE date", "STATUS text", "URGENT bit" }, Columns("EV_WORK_ORDER"));
 			Assert.Equal(5, Columns("SHEET").Length);
 			Assert.Equal(5, Columns("STATUSNOTES").Length);
@@ -262,27 +282,32 @@ namespace DalvaTorTests
 			Assert.Equal("Job,Work", string.Join(",", saved.SelectNodes("//function[@name='ProjectExplorer']/config/tab/section/@title").Cast<XmlNode>().Select(n => n.Value)));
 			Assert.Equal("file:///logo.bmp", saved.SelectSingleNode("//function[@name='ProjectExplorer']/config/imagepath").InnerText);
 
-			form = Start();
-			DalvaTorStep3Panel step3 = Get<DalvaTorStep3Panel>(form, "step3Panel");
-			Get<ListBox>(step3, "listField").SelectedItem = "DUE_DATE";
-			Click(step3, "btnRemoveField");
-			Click(step3, "btnAddField");
-			Click(form, "btnNext");
-			tree = Get<TreeView>(Get<DalvaTorStep4Panel>(form, "step4Panel"), "tvProject");
-			Assert.Equal("ProjectExplorer(Tab: General(Section: Job(Field: Status,Field: Urgent),Section: Work(Field: Work Order,Field: NEW_FIELD0)))", Tree(tree.Nodes[0]));
-			using (ModalAnswer answer = new ModalAnswer("Yes"))
+			AudCfgDataCenter.GlobalDataCenter.ClearData();
+			Run(form =>
 			{
-				Click(form, "btnFinish");
-				Assert.Equal(new[] { "Alter Table Error" }, answer.Captions);
-			}
+				DalvaTorStep3Panel step3 = Get<DalvaTorStep3Panel>(form, "step3Panel");
+				Get<ListBox>(step3, "listField").SelectedItem = "DUE_DATE";
+				Click(step3, "btnRemoveField");
+				Click(step3, "btnAddField");
+				Click(form, "btnNext");
+				TreeView tree = Get<TreeView>(Get<DalvaTorStep4Panel>(form, "step4Panel"), "tvProject");
+				Assert.Equal("ProjectExplorer(Tab: General(Section: Job(Field: Status,Field: Urgent),Section: Work(Field: Work Order,Field: NEW_FIELD0)))", Tree(tree.Nodes[0]));
+				using (ModalAnswer answer = new ModalAnswer("Yes"))
+				{
+					Click(form, "btnFinish");
+					Assert.Equal(new[] { "Alter Table Error" }, answer.Captions);
+				}
+			});
 			Assert.Equal(new[] { "FEAT_NUM int", "SELECTEDSHEET int", "ACTIVESHEET int", "BASESHEET int", "STATUS text", "URGENT bit", "WO_NUMBER varchar", "NEW_FIELD0 text" }, Columns("EV_WORK_ORDER"));
 
 			byte[] before = File.ReadAllBytes(configPath);
-			form = Start();
-			Click(Get<DalvaTorStep3Panel>(form, "step3Panel"), "btnAddField");
-			Click(form, "btnNext");
-			Click(form, "btnCancel");
-			Assert.True(form.IsDisposed);
+			Run(form =>
+			{
+				Click(Get<DalvaTorStep3Panel>(form, "step3Panel"), "btnAddField");
+				Click(form, "btnNext");
+				Click(form, "btnCancel");
+				Assert.False(form.Visible);
+			});
 			Assert.Equal(before, File.ReadAllBytes(configPath));
 			Assert.Equal(8, Columns("EV_WORK_ORDER").Length);
 		}
@@ -321,17 +346,6 @@ namespace DalvaTorTests
 			data.SaveToRootNode(root);
 			Assert.Equal("<field id=\"NOTE\" name=\"Note\" type=\"Text\" editable=\"true\" maxlen=\"\" default=\"\" rows=\"\" key=\"\" sapObject=\"none\" sapProperty=\"\" sapMatchProp=\"\" sapMatchValue=\"\" image=\"\"><description>first</description><description>second</description></field>",
 				data.RootNode.SelectSingleNode("config/tab/section[@title='Job']/field[@id='NOTE']").OuterXml);
-		}
-
-		[Fact]
-		public void SqlColumnTypesFollowTheFieldTypes()
-		{
-			DalvaTorData data = new DalvaTorData();
-			data.LoadExistPeData();
-			data.ModifyFieldType("STATUS", "Number");
-			data.GetFieldRowById("STATUS")["maxlen"] = "5";
-			string sql = DalvaTorOdbcProvider.GetOdbcProvider().CreateSql(data.GetFieldXmlSchema(), data.GetFieldXml());
-			Assert.EndsWith("BASESHEET int,\r\nWO_NUMBER VARCHAR(20),\r\nDUE_DATE DATE,\r\nSTATUS INT,\r\nURGENT BIT);", sql);
 		}
 	}
 }

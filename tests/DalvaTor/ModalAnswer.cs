@@ -6,9 +6,9 @@ using System.Windows.Forms;
 namespace DalvaTorTests
 {
 	/// <summary>
-	/// Plays the user at the modal windows (message boxes, the SQL form) that a job opens on the
-	/// test thread: a timer running inside the modal loop records each window's caption and text,
-	/// then clicks the next given button. With no answer left it closes the window.
+	/// Plays the user at the modal windows (message boxes, the SQL form) that a job opens over the
+	/// wizard on the test thread: a timer running inside the modal loop records each window's
+	/// caption and text, then clicks the next given button. With no answer left it closes the window.
 	/// </summary>
 	internal sealed class ModalAnswer : IDisposable
 	{
@@ -29,7 +29,7 @@ namespace DalvaTorTests
 		{
 			foreach (Form form in Application.OpenForms)
 			{
-				if (!form.Modal || !form.Visible)
+				if (!form.Modal || !form.Visible || form is DalvaTor.DalvaTorForm)
 					continue;
 				Captions.Add(form.Text);
 				FieldInfo message = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
