@@ -15,7 +15,7 @@ CONFIG="audconfiguration-$(printf '%s' "$ROOT" | md5sum | cut -c1-8).xml"
 CONFIGDIR="/usr/share/Autodesk/Autodesk Utility Design 2009/configuration"
 mkdir -p "$PROJECT/Drawings" "$CONFIGDIR" || { return 1 2>/dev/null || exit 1; }
 if [ ! -f "$PROJECT/aud.cfg" ] || [ -n "$AUDCONFIG_RESET" ]; then
-  sed "s|^0PATHDWG=.*|0PATHDWG=$PROJECT/Drawings|" "$SAMPLE/aud.cfg" >"$PROJECT/aud.cfg"
+  sed "s|^0PATHDWG=Drawings|0PATHDWG=$PROJECT/Drawings|" "$SAMPLE/aud.cfg" >"$PROJECT/aud.cfg"
   cp "$SAMPLE/audconfiguration.xml" "$RUN/audconfiguration.xml"
 fi
 ln -sfn "$RUN/audconfiguration.xml" "$CONFIGDIR/$CONFIG"

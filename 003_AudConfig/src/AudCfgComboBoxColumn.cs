@@ -40,11 +40,6 @@ namespace AudConfig
 			comboBox.SelectionChangeCommitted += new EventHandler(comboBox_SelectionChangeCommitted);
 		}
 
-		internal ComboBox ComboBox
-		{
-			get {return comboBox;}
-		}
-
 		/// <summary>
 		/// The display text of a stored value; a value not in the list is shown as it is.
 		/// </summary>

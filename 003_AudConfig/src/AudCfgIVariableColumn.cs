@@ -31,16 +31,6 @@ namespace AudConfig
 			browseButton.Click += new EventHandler(browseButton_Click);
 		}
 
-		internal ComboBox ComboBox
-		{
-			get {return comboBox;}
-		}
-
-		internal Button BrowseButton
-		{
-			get {return browseButton;}
-		}
-
 		protected override void SetDataGridInColumn(DataGrid value)
 		{
 			base.SetDataGridInColumn(value);

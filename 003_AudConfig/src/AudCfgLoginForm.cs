@@ -109,7 +109,6 @@ namespace AudConfig
 		internal int Level
 		{
 			get {return levelCombo.SelectedIndex;}
-			set {levelCombo.SelectedIndex = value;}
 		}
 
 		private void buttonOK_Click(object sender, System.EventArgs e)

@@ -77,7 +77,7 @@ namespace AudConfig
 
 		public TreeNode GetMatCategoryTree()
 		{
-			TreeNode rootNode = new TreeNode("Material");
+			TreeNode rootNode = new AudCfgMaterialCategoryTreeNode("Material", false);
 
 			if (!IsTableExist("AUDMaterialCategory"))
 			{
@@ -111,8 +111,7 @@ namespace AudConfig
 			{
 				if (AudCfgStringHelper.IsValidString(p))
 				{
-					TreeNode node = new TreeNode();
-					node.Text = p;
+					TreeNode node = new AudCfgMaterialCategoryTreeNode(p, false);
 					rootNode.Nodes.Add(node);
 				}
 			}
@@ -146,8 +145,7 @@ namespace AudConfig
 			DataRow[] rows = matTable.Select(filterString);
 			foreach (DataRow row in rows)
 			{
-				TreeNode node = new TreeNode();
-				node.Text = row["C"].ToString();
+				TreeNode node = new AudCfgMaterialCategoryTreeNode(row["C"].ToString(), false);
 				if (node.Text!="")
 				{
 					parentNode.Nodes.Add(node);

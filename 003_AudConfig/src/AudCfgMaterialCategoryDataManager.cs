@@ -25,8 +25,7 @@ namespace AudConfig
 
 		public void LoadMaterialCategories()
 		{
-			TreeNode tree = AudCfgMatOdbcProvider.GetOdbcProvider().GetMatCategoryTree();
-			rootNode = convertNode(tree);
+			rootNode = (AudCfgMaterialCategoryTreeNode)AudCfgMatOdbcProvider.GetOdbcProvider().GetMatCategoryTree();
 			SyncCategoryNode();
 		}
 
@@ -189,16 +188,6 @@ namespace AudConfig
 				}
 			}
 			return null;
-		}
-
-		private AudCfgMaterialCategoryTreeNode convertNode(TreeNode node)
-		{
-			AudCfgMaterialCategoryTreeNode newNode = new AudCfgMaterialCategoryTreeNode(node.Text, false);
-			foreach (TreeNode child in node.Nodes)
-			{
-				newNode.Nodes.Add(convertNode(child));
-			}
-			return newNode;
 		}
 
 		private void markNodes(AudCfgMaterialCategoryTreeNode node, ArrayList found)

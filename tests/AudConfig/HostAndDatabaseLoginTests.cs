@@ -39,6 +39,7 @@ namespace Tests.AudConfig
             // The data source's user is the one without rights on the database (db/start.sh): the server
             // refuses it with SQLSTATE 42000, and the login dialog's user is added to the connection.
             string refused = "DSN=AUD Material;UID=norights;PWD=norights;";
+            MaterialDatabaseTests.ResetDatabase();
             AudCfgMatOdbcProvider.CloseOdbcProvider();
             BindingFlags field = BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
             typeof(AudCfgMatOdbcProvider).GetField("odbcProvider", field).SetValue(null, null);

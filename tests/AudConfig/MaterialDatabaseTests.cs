@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Odbc;
-using System.IO;
-using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using AudConfig;
 using Xunit;
@@ -11,23 +9,37 @@ namespace Tests.AudConfig
 {
     public class MaterialDatabaseTests
     {
-        /// <summary>Empties the "AUD Material" tables and loads the shipped schema's sample rows again.</summary>
+        /// <summary>Empties the "AUD Material" tables and fills them with parts of three categories and one assembly of them.</summary>
         internal static void ResetDatabase()
         {
-            string sql = File.ReadAllText(AudConfigFiles.Sample("../db/aud_material.sql"));
-            sql = Regex.Replace(sql, "^--.*$", "", RegexOptions.Multiline);
-            List<string> statements = new List<string> { "DROP TABLE IF EXISTS AUDMaterialCategory", "DELETE FROM UDSMAT", "DELETE FROM UDSAssemblies", "DELETE FROM UDSAssemblyRelation" };
-            statements.AddRange(sql.Split(';'));
             using (OdbcConnection connection = new OdbcConnection("DSN=AUD Material;"))
             {
                 connection.Open();
-                foreach (string statement in statements)
+                foreach (string statement in new[] { "DROP TABLE IF EXISTS AUDMaterialCategory", "DELETE FROM UDSMAT", "DELETE FROM UDSAssemblies", "DELETE FROM UDSAssemblyRelation" })
                 {
-                    if (statement.Trim().Length > 0)
-                    {
-                        new OdbcCommand(statement, connection).ExecuteNonQuery();
-                    }
+                    new OdbcCommand(statement, connection).ExecuteNonQuery();
                 }
+                insert(connection, "UDSMAT", new object[,] {
+                    { "CBL-1/0", "Cable 1/0 copper", "Cable", "FT", "2.10" },
+                    { "XF-25", "Transformer 25 kVA", "Transformer", "EA", "1200.00" },
+                    { "POLE-40", "Wood pole 40 ft", "Pole", "EA", "450.00" },
+                    { "ASM-XF", "Pole transformer assembly", "Transformer", "EA", "0" } });
+                insert(connection, "UDSAssemblies", new object[,] { { "ASM-XF" } });
+                insert(connection, "UDSAssemblyRelation", new object[,] { { "ASM-XF", "XF-25", 1 }, { "ASM-XF", "POLE-40", 1 } });
+            }
+        }
+
+        private static void insert(OdbcConnection connection, string table, object[,] rows)
+        {
+            for (int row = 0; row < rows.GetLength(0); row++)
+            {
+                string markers = string.Join(", ", System.Linq.Enumerable.Repeat("?", rows.GetLength(1)));
+                OdbcCommand command = new OdbcCommand("INSERT INTO " + table + " VALUES (" + markers + ")", connection);
+                for (int column = 0; column < rows.GetLength(1); column++)
+                {
+                    command.Parameters.AddWithValue("p" + column, rows[row, column]);
+                }
+                command.ExecuteNonQuery();
             }
         }
 

@@ -15,7 +15,7 @@ namespace Tests.AudConfig
                 delegate(Form form)
                 {
                     AudCfgLoginForm login = (AudCfgLoginForm)form;
-                    login.Level = 3;
+                    Dialogs.Field<ComboBox>(login, "levelCombo").SelectedItem = "3";
                     login.passwordTextBox.Text = "pass9";
                     ((Button)login.AcceptButton).PerformClick();
                     login.passwordTextBox.Text = "pass3";
