@@ -27,6 +27,19 @@ namespace OSGeo.Map.BulkCopyManager
         }
 
         /// <summary>
+        /// F1 asks for help here, since Mono does not turn it into a help request as Windows does.
+        /// </summary>
+        protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+        {
+            if (keyData == Keys.F1)
+            {
+                OnHelpRequested(new HelpEventArgs(MousePosition));
+                return true;
+            }
+            return base.ProcessCmdKey(ref msg, keyData);
+        }
+
+        /// <summary>
         /// Sizes are comma-separated: "50%" is a percent, "30" an absolute size in pixels.
         /// </summary>
         private static void SetStyles(TableLayoutPanel panel, string columns, string rows)

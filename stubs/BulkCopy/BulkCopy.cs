@@ -28,8 +28,6 @@ namespace Autodesk.Fdo.Fdo.Utilities.BulkCopy
     public interface IProgressArgs
     {
         ProgressStatus Status { get; set; }
-        /// <summary>The features copied so far.</summary>
-        int Count { get; }
     }
 
     public delegate void ObjectAddedEventHandler(IProgressArgs args);
@@ -83,6 +81,7 @@ namespace Autodesk.Fdo.Fdo.Utilities.BulkCopy
         private sealed class ProgressArgs : IProgressArgs
         {
             public ProgressStatus Status { get; set; }
+            /// <summary>The features copied so far.</summary>
             public int Count { get; set; }
         }
 

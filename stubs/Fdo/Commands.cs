@@ -1,6 +1,5 @@
 // Stand-in for the FDO data-access platform (OSGeo.FDO.*): the commands a connection creates.
 using System.Collections.ObjectModel;
-using OSGeo.FDO.Connections;
 using OSGeo.FDO.Schema;
 
 namespace OSGeo.FDO.Commands
@@ -19,7 +18,6 @@ namespace OSGeo.FDO.Commands
 
     public interface ICommand
     {
-        IConnection Connection { get; }
     }
 
     /// <summary>A property's value for an insert: null, a number, text, a date, or WKT text for a geometry.</summary>
@@ -46,10 +44,7 @@ namespace OSGeo.FDO.Commands.Feature
     public interface IFeatureReader
     {
         bool ReadNext();
-        ClassDefinition GetClassDefinition();
-        bool IsNull(string propertyName);
-        /// <summary>The value as the property's type holds it (string, int, double, ...); WKT text for a geometry.</summary>
-        object GetValue(string propertyName);
+        /// <summary>The value as invariant text (WKT for a geometry); null for a null value.</summary>
         string GetString(string propertyName);
         void Close();
     }

@@ -378,11 +378,6 @@ namespace OSGeo.FDO.Runtime
         {
             Store = store;
         }
-
-        public IConnection Connection
-        {
-            get { return Store; }
-        }
     }
 
     internal sealed class DescribeSchemaCommand : StoreCommand, IDescribeSchema
@@ -450,7 +445,7 @@ namespace OSGeo.FDO.Runtime
         }
     }
 
-    /// <summary>Turns values to and from the invariant text the store holds.</summary>
+    /// <summary>Turns values to the invariant text the store holds.</summary>
     internal static class Values
     {
         public static Type ClrType(DataType dataType)
@@ -493,17 +488,10 @@ namespace OSGeo.FDO.Runtime
             }
             return text;
         }
-
-        public static object FromText(PropertyDefinition property, string text)
-        {
-            DataPropertyDefinition data = property as DataPropertyDefinition;
-            return data == null ? text : Convert.ChangeType(text, ClrType(data.DataType), CultureInfo.InvariantCulture);
-        }
     }
 
     internal sealed class SelectCommand : StoreCommand, ISelect, IFeatureReader
     {
-        private ClassDefinition definition;
         private List<StoredFeature> features;
         private int position;
 
@@ -514,7 +502,7 @@ namespace OSGeo.FDO.Runtime
         public IFeatureReader Execute()
         {
             string qualifiedName;
-            definition = Store.FindClass(FeatureClassName, out qualifiedName);
+            Store.FindClass(FeatureClassName, out qualifiedName);
             features = Store.Features(Store.ActiveVersion).Where(f => f.ClassName == qualifiedName).ToList();
             position = -1;
             return this;
@@ -524,26 +512,6 @@ namespace OSGeo.FDO.Runtime
         {
             position++;
             return position < features.Count;
-        }
-
-        public ClassDefinition GetClassDefinition()
-        {
-            return definition;
-        }
-
-        public bool IsNull(string propertyName)
-        {
-            return !features[position].Values.ContainsKey(propertyName);
-        }
-
-        public object GetValue(string propertyName)
-        {
-            string text;
-            if (!features[position].Values.TryGetValue(propertyName, out text))
-            {
-                return null;
-            }
-            return Values.FromText(definition.Properties[propertyName], text);
         }
 
         public string GetString(string propertyName)

@@ -102,7 +102,7 @@ namespace Tests.BulkCopy
             control.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { e });
         }
 
-        private FormDriver Copy(Form form)
+        private FormDriver Copy()
         {
             return driver.On<BulkCopyStartWarningDialog>(d => FormDriver.Click(d, "OK"));
         }
@@ -173,7 +173,7 @@ namespace Tests.BulkCopy
                 chosen = Node(f, "targetTreeView", "Roads").Text;
                 FormDriver.Click(f, "Copy");
             });
-            Copy(null).On<BulkCopyResultInfoDialog>(d => FormDriver.Click(d, "OK")).On<BulkCopyForm>(f => FormDriver.Click(f, "Close"));
+            Copy().On<BulkCopyResultInfoDialog>(d => FormDriver.Click(d, "OK")).On<BulkCopyForm>(f => FormDriver.Click(f, "Close"));
             Open();
             Assert.Equal(new[] { "Root", "Draft" }, versions);
             Assert.Equal(new[] { "Roads", "Water" }, schemas);
@@ -242,13 +242,13 @@ namespace Tests.BulkCopy
                 Source(f, "Cadastre", "Parcel").Checked = true;
                 FormDriver.Click(f, "Copy");
             });
-            Copy(null).Answer("OK").On<BulkCopyForm>(f =>
+            Copy().Answer("OK").On<BulkCopyForm>(f =>
             {
                 firstCount = Count("utm.sdf", "Cadastre:Parcel");
                 FormDriver.Get<CheckBox>(f, "IgnoreCoordinateSystem").Checked = true;
                 FormDriver.Click(f, "Copy");
             });
-            Copy(null).On<BulkCopyResultInfoDialog>(d => { result = Text(d); FormDriver.Click(d, "OK"); }).On<BulkCopyForm>(f => FormDriver.Click(f, "Close"));
+            Copy().On<BulkCopyResultInfoDialog>(d => { result = Text(d); FormDriver.Click(d, "OK"); }).On<BulkCopyForm>(f => FormDriver.Click(f, "Close"));
             Open();
             Assert.Contains("Error: The spatial context Default has the coordinate system UTM32 on the target and LL84 on the source.", output.ToString());
             Assert.Equal(0, firstCount);
@@ -278,7 +278,7 @@ namespace Tests.BulkCopy
                 Source(f, "S").Checked = true;
                 FormDriver.Click(f, "Copy");
             });
-            Copy(null).When<BulkCopyProgressDialog>(d => Text(d) == LocalizedStrings.GetString("Progress.Copying"), d =>
+            Copy().When<BulkCopyProgressDialog>(d => Text(d) == LocalizedStrings.GetString("Progress.Copying"), d =>
             {
                 form.Close();
                 stayedOpen = form.Visible;
@@ -348,7 +348,7 @@ namespace Tests.BulkCopy
                 target.ContextMenuStrip.Items[0].PerformClick();
                 FormDriver.Click(f, "Copy");
             });
-            Copy(null).On<BulkCopyResultInfoDialog>(d => FormDriver.Click(d, "OK")).On<BulkCopyForm>(f => FormDriver.Click(f, "Close"));
+            Copy().On<BulkCopyResultInfoDialog>(d => FormDriver.Click(d, "OK")).On<BulkCopyForm>(f => FormDriver.Click(f, "Close"));
             Open();
             XElement parcel = Store("target.sdf").Descendants("FeatureClass").Single();
             Assert.Contains(parcel.Elements("Data"), p => (string)p.Attribute("Name") == "NewProperty" && (string)p.Attribute("Length") == "40");
@@ -364,7 +364,8 @@ namespace Tests.BulkCopy
             driver.On<BulkCopyForm>(f =>
             {
                 FormDriver.Click(f, "Help");
-                Raise(f, "OnHelpRequested", new HelpEventArgs(System.Drawing.Point.Empty));
+                Message f1 = Message.Create(f.Handle, 0x100, (IntPtr)Keys.F1, IntPtr.Zero);
+                f.PreProcessMessage(ref f1);
                 FormDriver.Click(f, "Close");
             });
             Open();

@@ -194,6 +194,21 @@ namespace OSGeo.Map.BulkCopyManager
         /// </summary>
         public TreeView BindTreeView { get; set; }
 
+        /// <summary>
+        /// Draws the selected label that the handlers leave to the default drawing, which on Mono has no
+        /// highlight under its highlight text.
+        /// </summary>
+        protected override void OnDrawNode(DrawTreeNodeEventArgs e)
+        {
+            base.OnDrawNode(e);
+            if (e.DrawDefault && (e.State & TreeNodeStates.Selected) != 0)
+            {
+                e.Graphics.FillRectangle(SystemBrushes.Highlight, e.Bounds);
+                TextRenderer.DrawText(e.Graphics, e.Node.Text, Font, e.Bounds, SystemColors.HighlightText, TextFormatFlags.VerticalCenter);
+                e.DrawDefault = false;
+            }
+        }
+
         protected override void OnAfterExpand(TreeViewEventArgs e)
         {
             base.OnAfterExpand(e);
