@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using Autodesk.AutoCAD.ApplicationServices;
-using OSGeo.FDO.Connections;
 
 namespace Autodesk.Gis.Map.UI.DataExtension
 {
@@ -40,9 +39,7 @@ namespace Autodesk.Gis.Map.UI.DataExtension
             MapLayer layer = Layer(sLayerHandle);
             if (layer == null)
                 return 2;
-            IConnection connection;
-            if (!DataExtensionApi.ActiveDocument.ConnectedFeatureSources.TryGetValue(layer.FeatureSource, out connection)
-                || connection.ConnectionState != ConnectionState.ConnectionState_Open)
+            if (DataExtensionApi.OpenConnection(layer.FeatureSource) == null)
                 return -1;
             return layer.HasOutstandingEdits ? 1 : 0;
         }

@@ -21,6 +21,19 @@ namespace Autodesk.Gis.Map.UI.DataExtension
             get { return Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument; }
         }
 
+        /// <summary>
+        /// The connection of a feature source of the active drawing; null when it is not connected or
+        /// not open (offline).
+        /// </summary>
+        internal static IConnection OpenConnection(string sFeatureSource)
+        {
+            IConnection connection;
+            if (!ActiveDocument.ConnectedFeatureSources.TryGetValue(sFeatureSource, out connection)
+                || connection.ConnectionState != ConnectionState.ConnectionState_Open)
+                return null;
+            return connection;
+        }
+
         public static unsafe void DeleteExtensionJoins(MdfModel.Extension* pExtension, ArrayList joinNames)
         {
             MdfModel.ExtensionData extension = MdfModel.Native.Data(pExtension);
@@ -61,9 +74,8 @@ namespace Autodesk.Gis.Map.UI.DataExtension
         public static List<string> DataPropertyNames(string sFeatureSource, string sSchema, string sClass)
         {
             List<string> names = new List<string>();
-            IConnection connection;
-            if (!ActiveDocument.ConnectedFeatureSources.TryGetValue(sFeatureSource, out connection)
-                || connection.ConnectionState != ConnectionState.ConnectionState_Open)
+            IConnection connection = OpenConnection(sFeatureSource);
+            if (connection == null)
                 return names;
             FeatureSchema schema = ((IDescribeSchema)connection.CreateCommand(CommandType.CommandType_DescribeSchema)).Execute()[sSchema];
             ClassDefinition definition = (schema == null) ? null : schema.Classes[sClass];

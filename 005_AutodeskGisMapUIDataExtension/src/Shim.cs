@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using Autodesk.AutoCAD.ApplicationServices;
 using OSGeo.FDO.Commands;
 using OSGeo.FDO.Connections;
 
@@ -30,11 +29,8 @@ namespace Autodesk.Gis.Map.UI.DataExtension
         /// </summary>
         public static bool IsConnectedForModification(string sFeatureSource, MdfModel.Extension* pExtension, string sClassName)
         {
-            IConnection connection;
-            if (!Application.DocumentManager.MdiActiveDocument.ConnectedFeatureSources.TryGetValue(sFeatureSource, out connection)
-                || connection.ConnectionState != ConnectionState.ConnectionState_Open)
-                return false;
-            return Array.IndexOf(connection.CommandCapabilities.Commands, (int)CommandType.CommandType_Insert) >= 0;
+            IConnection connection = DataExtensionApi.OpenConnection(sFeatureSource);
+            return connection != null && Array.IndexOf(connection.CommandCapabilities.Commands, (int)CommandType.CommandType_Insert) >= 0;
         }
 
         public static IList<MdfModel.JoinData> GetJoins(MdfModel.Extension* pExtension)
