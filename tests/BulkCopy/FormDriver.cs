@@ -40,8 +40,9 @@ namespace Tests.BulkCopy
                     forms.ForEach(f => f.Close());
                     return;
                 }
-                Form form = forms.LastOrDefault(steps.Peek().Key);
-                if (form != null)
+                // Only the topmost form is the user's: a form under a dialog that is still closing waits.
+                Form form = forms.LastOrDefault();
+                if (form != null && steps.Peek().Key(form))
                 {
                     timer.Stop();
                     Arm();
