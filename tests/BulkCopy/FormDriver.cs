@@ -40,7 +40,7 @@ namespace Tests.BulkCopy
                     forms.ForEach(f => f.Close());
                     return;
                 }
-                // Only the topmost form is the user's: a form under a dialog that is still closing waits.
+                // Only the topmost form is the user's: a form under a dialog that is still open waits.
                 Form form = forms.LastOrDefault();
                 if (form != null && steps.Peek().Key(form))
                 {
