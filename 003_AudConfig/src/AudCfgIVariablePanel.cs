@@ -100,9 +100,10 @@ namespace AudConfig
 				dataView.AllowNew = false;
 				dataView.AllowDelete = false;
 			}
-			// Bound again after the filter is set, so the grid counts the filtered rows.
-			setRowFilter();
+			// Unbound while the filter is set and bound again after, so the grid counts the
+			// filtered rows and no row the grid has not laid out becomes its current cell.
 			dataGrid1.SetDataBinding(null, null);
+			setRowFilter();
 			dataGrid1.SetDataBinding(dataView, null);
 			return true;
 		}

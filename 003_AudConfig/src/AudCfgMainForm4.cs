@@ -587,8 +587,8 @@ namespace AudConfig
         private void addJobSpecFile(string fileName, bool openJob)
         {
             string message;
-            // The comparison ignores case, as Windows paths do.
-            if ( AudCfgPathManager.GlobalPathManager.MainCfgPath.ToUpper().Equals(fileName.ToUpper()) )
+            // The comparison ignores case and the kind of separator, as Windows paths do.
+            if ( AudCfgPathManager.GlobalPathManager.MainCfgPath.Replace('\\', '/').ToUpper().Equals(fileName.Replace('\\', '/').ToUpper()) )
             {
                 message = string.Format("File \"{0}\" is main configuration file, it is already opened.", fileName);
                 MessageBox.Show(message, "Open Job Spec File Failed");
@@ -818,6 +818,16 @@ namespace AudConfig
             AudCfgMainConfigFileWrapper.ClearWrapper();
             AudCfgIVariableTable.GlabalIVariableTable.ClearDataTable();
             AudCfgDataCenter.GlobalDataCenter.ClearData();
+        }
+
+        /// <summary>
+        /// Place panels and buttons once the form has been scaled, 
+        /// since scaling moves them again after 'Size changed'.
+        /// </summary>
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            adjustPanelSize();
         }
 
         /// <summary>

@@ -12,7 +12,6 @@ namespace Autodesk.AutoCAD.Underlay
         private bool m_promptInsertion;
         private bool m_promptScale;
         private bool m_promptRotation;
-        private bool m_uniformScale;
         private Point3d m_insertionPoint;
         private Scale3d m_scaleFactor;
         private double m_rotationFactor;
@@ -28,7 +27,6 @@ namespace Autodesk.AutoCAD.Underlay
             m_promptInsertion = promptInsertion;
             m_promptScale = promptScale;
             m_promptRotation = promptRotation;
-            m_uniformScale = uniformScale;
             m_insertionPoint = insertionPoint;
             m_scaleFactor = scaleFactor;
             m_rotationFactor = rotationFactor;
@@ -51,11 +49,6 @@ namespace Autodesk.AutoCAD.Underlay
         public bool PromptRotation
         {
             get { return m_promptRotation; }
-        }
-
-        public bool UniformScale
-        {
-            get { return m_uniformScale; }
         }
 
         public Point3d InsertionPoint

@@ -67,5 +67,19 @@ namespace Tests.AudConfig
                 }
             }
         }
+
+        [Fact]
+        public void OpenRefusesTheMainAudCfg()
+        {
+            using (MainFormSession session = new MainFormSession(0))
+            {
+                using (Dialogs dialogs = new Dialogs(Dialogs.File(AudConfigFiles.MainCfg.Replace('\\', '/')), Dialogs.Press(DialogResult.OK)))
+                {
+                    toolBar(session, 1);
+                    Assert.StartsWith("Open Job Spec File Failed: File", dialogs.Seen[1]);
+                }
+                Assert.Equal(1, Dialogs.Field<TabControl>(session.Form, "cfgSetTabControl").TabCount);
+            }
+        }
     }
 }
