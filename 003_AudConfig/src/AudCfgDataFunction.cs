@@ -214,6 +214,7 @@ namespace AudConfig
 				}
 				catch(XmlException xmlX)
 				{
+					this.doc = null;
 					string msg = "This xml string:[";
 					msg += xml;
 					msg += "] is not well-formed.";

@@ -136,6 +136,10 @@ namespace AudConfig
 				string message = String.Format("The embedded xml file: [{0}] is not well-formed", filename);
 				throw new AudCfgException(message, e);
 			}
+			finally
+			{
+				stream.Close();
+			}
 			return doc;
 		}
 	}

@@ -40,7 +40,7 @@ namespace AudConfig
 
 		/// <summary>
 		/// Missing name or value columns leave those fields null. A missing securitylevel column
-		/// gives level 9.
+		/// or an empty securitylevel cell gives level 9.
 		/// </summary>
 		public AudCfgIVariableTuple(DataRow row)
 		{
@@ -52,7 +52,7 @@ namespace AudConfig
 			{
 				this.Value = row["value"].ToString();
 			}
-			if (row.Table.Columns.Contains("securitylevel"))
+			if (row.Table.Columns.Contains("securitylevel") && !row.IsNull("securitylevel"))
 			{
 				this.Level = Convert.ToInt32(row["securitylevel"].ToString());
 			}

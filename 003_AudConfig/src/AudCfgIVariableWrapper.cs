@@ -139,9 +139,8 @@ namespace AudConfig
 				{
 					string name=(string)nameList[i];
 					string val=(string)valueList[i];
-					// Names unknown to the main file are expected to give null; whether the
-					// indexer itself returns null for them is not visible here.
-					AudCfgIVariableTuple newTuple=mainWrapper.Variables[name].CreateCopy();
+					// Names unknown to the main file give null and are skipped.
+					AudCfgIVariableTuple newTuple=mainWrapper.Variables.Contains(name)?mainWrapper.Variables[name].CreateCopy():null;
 					if(newTuple!=null)
 					{
 						newTuple.Value=val;

@@ -41,6 +41,7 @@ namespace AudConfig
 				{
 					components.Dispose();
 				}
+				toolTip.Dispose();
 			}
 			base.Dispose( disposing );
 		}
@@ -135,9 +136,11 @@ namespace AudConfig
 			if (curCatNode !=null)
 			{
 				AudCfgCategoryNodeTag tag = (AudCfgCategoryNodeTag)curCatNode.Tag;
-				// For these panel types the security check is repeated, so a lower level after
+				// For every panel type the security check is repeated, so a lower level after
 				// logout hides a panel that showCurrentPanel just showed.
-				if (tag.Panel is AudCfgZoneEditorPanel ||
+				if (tag.Panel is AudCfgIVariablePanel ||
+					tag.Panel is AudCfgPasswordPanel ||
+					tag.Panel is AudCfgZoneEditorPanel ||
 					tag.Panel is AudCfgXmlMaterialPanel ||
 					tag.Panel is AudCfgXmlScaleMenuPanel ||
 					tag.Panel is AudCfgXmlAVariablePanel ||
@@ -284,6 +287,8 @@ namespace AudConfig
 			{
 				if (sysEx.InnerException != null)
 					MessageBox.Show(sysEx.InnerException.Message, "Aud could not continue!");
+				else
+					MessageBox.Show(sysEx.Message, "Aud could not continue!");
 			}
 			catch (Exception)
 			{

@@ -232,12 +232,11 @@ namespace AudConfig
 					insertMaterialCategoryNode(child, matCategotyList);
 				}
 
-				// Only OdbcException is rolled back. Other exceptions leave the transaction open,
-				// while the field is still reset to null.
+				// Any exception rolls the transaction back.
 				odbcTrans.Commit();
 				odbcTrans = null;
 			}
-			catch (OdbcException e)
+			catch (Exception e)
 			{
 				odbcTrans.Rollback();
 				odbcTrans = null;
@@ -336,7 +335,7 @@ namespace AudConfig
 				}	
 				odbcTrans.Commit();
 			}
-			catch (OdbcException e)
+			catch (Exception e)
 			{
 				odbcTrans.Rollback();
 				odbcTrans = null;
@@ -491,8 +490,10 @@ namespace AudConfig
 			{
 				dataAdapter.Update(dt);
 			}
-			catch (DBConcurrencyException)
+			catch (DBConcurrencyException e)
 			{
+				// A row that no longer matches its original values fails the whole save.
+				throw new AudCfgException(tableName + ": " + e.Message, e);
 			}
 		}
         

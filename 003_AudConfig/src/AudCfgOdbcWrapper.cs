@@ -49,6 +49,7 @@ namespace AudConfig
 						
 						succ = true;
 					}
+					loginDlg.Dispose();
 				}else{
 					string errStr = String.Format("Open database error, "
 						+ "please check whether the database \"{0}\" exists." 

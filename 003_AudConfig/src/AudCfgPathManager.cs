@@ -91,10 +91,12 @@ namespace AudConfig {
 
 			Microsoft.Win32.RegistryKey currProjKey = getRegistryKey(currPath);
 			string project = (string)currProjKey.GetValue("Project");
+			currProjKey.Close();
 
 			string[] projPath = new string[] {"Software", "Autodesk", "AUD", "2009", "Projects", project};
 			Microsoft.Win32.RegistryKey projKey = getRegistryKey(projPath);
 			string dir = (string)projKey.GetValue("Directory");
+			projKey.Close();
 			dir = checkTrailingSlash(dir);
 			
 			return dir;
@@ -127,6 +129,8 @@ namespace AudConfig {
 					pathString = string.Format("The Registry Key: {0} does not exist, the default path to aud.cfg cannot be retrieved.",pathString);
 					throw new AudCfgException(pathString, null);
 				}
+				// Each key on the way is closed once its subkey is open.
+				if (i > 0) key.Close();
 				key = subKey;
 			}
 			return key;
@@ -138,10 +142,12 @@ namespace AudConfig {
 
 			Microsoft.Win32.RegistryKey currProjKey = getRegistryKey(currPath);
 			string project = (string)currProjKey.GetValue("Project");
+			currProjKey.Close();
 
 			string[] projPath = new string[] {"Software", "Autodesk", "AUD", "2009", "Projects", project};
 			Microsoft.Win32.RegistryKey projKey = getRegistryKey(projPath);
 			string config = (string)projKey.GetValue("configuration");
+			projKey.Close();
 
 			return config;
 		}

@@ -139,11 +139,11 @@ namespace AudConfig
 						//Replace the node with old node in xmlDoc
 						parentNode.ReplaceChild(destNode, oldFuncNode);
 					}else{
-						// A new function goes under the document's first child node, which is
-						// taken to be the root element.
+						// A new function goes under the root element, after any declaration or
+						// comment before it.
 						XmlNode root = xmlDoc.SelectSingleNode("/");
 						if(root.ChildNodes.Count >= 1){
-							XmlNode fConfNode = root.ChildNodes[0];
+							XmlNode fConfNode = xmlDoc.DocumentElement;
  							fConfNode.AppendChild(destNode);
 						}else{
 							throw new AudCfgException("The " + 

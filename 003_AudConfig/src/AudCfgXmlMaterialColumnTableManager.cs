@@ -148,8 +148,17 @@ namespace AudConfig
 			
 			string storePlacement=(string)newRow["placement"];
 			bool isInSubGrid=GetIsInSubGrid(storePlacement);
-			// A non-numeric length typed by the user throws here.
-			int length=Convert.ToInt32((string)newRow["length"]);
+			// A non-numeric length typed by the user reverts to the Original version, as a duplicate
+			// name does.
+			int length;
+			if(!int.TryParse((string)newRow["length"],out length))
+			{
+				AudCfgStatusReporter.GlobalReporter.Report("The column length should be a number.");
+				length=Convert.ToInt32(newRow["length",DataRowVersion.Original]);
+				dataTable.RowChanged-=new DataRowChangeEventHandler(dataTable_RowChanged);
+				newRow["length"]=Convert.ToString(length);
+				dataTable.RowChanged+=new DataRowChangeEventHandler(dataTable_RowChanged);
+			}
 			AudCfgXmlMaterialColumn column=dataMan.Columns[id];
 			if(column!=null)
 			{
@@ -196,9 +205,9 @@ namespace AudConfig
 			{
 				string displayType=(string)newRow["type"];
 				AudCfgXmlMaterialColumn.ColumnType type=GetColumnType(displayType);
-				// The new row is already counted, so more than zero means another graphic column
+				// The new row is already counted, so more than one means another graphic column
 				// exists.
-				if((type==AudCfgXmlMaterialColumn.ColumnType.Graphic)&&this.getNumGraphicColumn()>0)
+				if((type==AudCfgXmlMaterialColumn.ColumnType.Graphic)&&this.getNumGraphicColumn()>1)
 				{
 					AudCfgStatusReporter.GlobalReporter.Report("There can be only one graphic type column!");
 					type=AudCfgXmlMaterialColumn.ColumnType.Text;
@@ -213,8 +222,10 @@ namespace AudConfig
 			}
 			if(!(newRow["length"] is System.DBNull))
 			{
-				int length=Convert.ToInt32((string)newRow["length"]);
-				column.Length=length;
+				// A non-numeric length keeps the column's own, which is written back below.
+				int length;
+				if(int.TryParse((string)newRow["length"],out length))
+					column.Length=length;
 			}
 			// The default column disallows null and defaults to empty, so this cast is expected
 			// not to see DBNull.

@@ -1,6 +1,7 @@
 using System.Windows.Forms;
 using System.Text;
 using System.Collections;
+using System.Security;
 
 namespace AudConfig
 {
@@ -57,9 +58,9 @@ namespace AudConfig
 			sb.Append("<values>");
 			foreach(string val in comboValues)
 			{
-				// Values are written unescaped inside a values element; with no values the result
+				// Values are written XML-escaped inside a values element; with no values the result
 				// is just the empty pair of tags.
-				sb.Append(string.Format("<value>{0}</value>", val));
+				sb.Append(string.Format("<value>{0}</value>", SecurityElement.Escape(val)));
 			}
 			sb.Append("</values>");
 

@@ -1,5 +1,6 @@
 using System.Windows.Forms;
 using System.Text;
+using System.Security;
 
 namespace AudConfig
 {
@@ -65,12 +66,11 @@ namespace AudConfig
 		public string GetXml()
 		{
 			StringBuilder sb = new StringBuilder();
-			// Labels are inserted as they are, with no XML escaping, so a label holding markup
-			// characters changes the fragment; GetXml yields three sibling elements with no
-			// wrapping column element.
-			sb.Append(string.Format("<graphic id=\"{0}\"><label>{1}</label></graphic>", "New", this.NewLabel));
-			sb.Append(string.Format("<graphic id=\"{0}\"><label>{1}</label></graphic>", "Existing", this.ExistingLabel));
-			sb.Append(string.Format("<graphic id=\"{0}\"><label>{1}</label></graphic>", "Remove", this.RemoveLabel));
+			// Labels are XML-escaped; GetXml yields three sibling elements with no wrapping column
+			// element.
+			sb.Append(string.Format("<graphic id=\"{0}\"><label>{1}</label></graphic>", "New", SecurityElement.Escape(this.NewLabel)));
+			sb.Append(string.Format("<graphic id=\"{0}\"><label>{1}</label></graphic>", "Existing", SecurityElement.Escape(this.ExistingLabel)));
+			sb.Append(string.Format("<graphic id=\"{0}\"><label>{1}</label></graphic>", "Remove", SecurityElement.Escape(this.RemoveLabel)));
 
 			return sb.ToString();
 		}

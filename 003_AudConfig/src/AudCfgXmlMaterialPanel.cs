@@ -490,7 +490,8 @@ namespace AudConfig
 			// left as it was.
 			if(comboQuantityColumn.SelectedIndex >= 0)
 			{
-				string name = comboQuantityColumn.Text;
+				// Text still holds the previous entry while the commit event runs.
+				string name = comboQuantityColumn.GetItemText(comboQuantityColumn.SelectedItem);
 				updateQuantityColumnName(name);
 			}
 		}

@@ -237,7 +237,8 @@ namespace AudConfig
 					DataView data = ((DataTable)this.zeDataGrid.DataSource).DefaultView;
 
 					//add rows
-					string[] lines = txt.Split('\n');
+					// A spreadsheet ends each row with CR LF, the last one too.
+					string[] lines = txt.TrimEnd('\r', '\n').Split('\n');
 					//Remember these newly added rows
 					ArrayList newRows = new ArrayList();
 					//Start from the currently selected row above
@@ -248,7 +249,7 @@ namespace AudConfig
 					{						
 						DataRow row = this.zoneDataTable.ZETable.NewRow();
 						string[] items = 
-							line.Split('\t');
+							line.TrimEnd('\r').Split('\t');
 						int gColIndex = 0;
 						foreach(string item in items)
 						{

@@ -156,6 +156,22 @@ namespace Tests.AudConfig
             Assert.Equal(new[] { "CBL-1/0|2.25", "POLE-40|450.00", "ASM-XF|0", "CBL-4/0|1.80" }, Rows("Select FIELD_1, FIELD_5 From UDSMAT"));
             Assert.Equal(new[] { "ASM-XF", "POLE-40" }, Rows("Select Assembly From UDSAssemblies Order By Assembly"));
             Assert.Equal(new[] { "ASM-XF|POLE-40|2", "POLE-40|CBL-4/0|3" }, Rows("Select * From UDSAssemblyRelation Order By Parent"));
+
+            // A row changed in the database since it was read stops the save, and none of it is kept.
+            using (MainFormSession session = new MainFormSession(7))
+            {
+                AudCfgCatalogPanel panel = session.Select<AudCfgCatalogPanel>("Material Database", "Material Catalog");
+                DataTable items = Dialogs.Field<AudCfgCatalogDataManager>(panel, "dataMan").CatalogDataSet.Tables["MatCatalog"];
+                items.Select("FIELD_1='CBL-1/0'")[0]["FIELD_5"] = "2.50";
+                items.Select("FIELD_1='POLE-40'")[0]["FIELD_5"] = "475.00";
+                Rows("Update UDSMAT Set FIELD_5='460.00' Where FIELD_1='POLE-40'");
+                using (Dialogs dialogs = new Dialogs(Dialogs.Press(DialogResult.OK)))
+                {
+                    session.Click("buttonApply_Click");
+                    Assert.StartsWith("Save Material Catalog Error: Save Catalog Data Failed", dialogs.Seen[0]);
+                }
+            }
+            Assert.Equal(new[] { "CBL-1/0|2.25", "POLE-40|460.00" }, Rows("Select FIELD_1, FIELD_5 From UDSMAT Where FIELD_1 In ('CBL-1/0', 'POLE-40') Order By FIELD_1"));
         }
     }
 }

@@ -107,6 +107,15 @@ namespace Tests.AudConfig
                 Dialogs.Field<TabControl>(session.Form, "cfgSetTabControl").SelectedIndex = 0;
                 Application.DoEvents();
                 Assert.False(cable.Visible);
+
+                // A panel of any kind is hidden when the level drops below its category's.
+                combo.SelectedItem = "5";
+                session.Click("securityCombo_SelectionChangeCommitted");
+                Control titles = session.Select<Control>("I:Variables", "Material Titles");
+                Assert.True(titles.Visible);
+                combo.SelectedItem = "3";
+                session.Click("securityCombo_SelectionChangeCommitted");
+                Assert.False(titles.Visible);
             }
         }
     }

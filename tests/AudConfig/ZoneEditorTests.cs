@@ -36,6 +36,11 @@ namespace Tests.AudConfig
                 table.Rows.Add(row);
                 row["LabelType"] = "Service";
                 Assert.Equal("U|UG3", row["LabelLine"]);
+                // Rows copied from a spreadsheet end in CR LF; pasted on the All view, each is one new row.
+                AudCfgZoneEditorView all = (AudCfgZoneEditorView)Dialogs.Field<TabControl>(panel, "tabControl1").TabPages[0].Controls[0];
+                Clipboard.SetText("R\tUG4\t2/0\tAL\tPasted feeder\r\n");
+                Dialogs.Call(all, "zeDataGrid_KeyDown", null, new KeyEventArgs(Keys.Control | Keys.V));
+                Assert.Equal(4, table.Rows.Count);
 
                 session.Click("buttonApply_Click");
                 string xml = File.ReadAllText(AudConfigFiles.ConfigurationXml);
@@ -51,6 +56,7 @@ namespace Tests.AudConfig
                 Assert.False(session.Form.IsDisposed);
             }
             Assert.Equal(new[] {
+                "R   UG4   W2/0       AL          Pasted feeder",
                 "U   UG1   W1/0       CU          Underground primary",
                 "R   UG2   W500 MCM   AL          Underground feeder",
                 "U   UG3   W                      Service cable" }, zoneLines("UndergroundCable").ToArray());
