@@ -382,14 +382,13 @@ namespace Autodesk.Gis.Map.UI.DataExtension
             m_labelDeleteWarning.Visible = bNoVec2d2dExtensions;
 
             // Editing controls depend on whether the feature source can be modified right now. New
-            // is gated only on this, while Edit and Delete also require exactly one selected row.
+            // is gated only on this, Edit also requires exactly one selected row, and Delete at
+            // least one.
             bool bConnected = Shim.IsConnectedForModification(m_sFeatureSource, m_pExtension, "");
 
             m_toolbtnNew.Enabled = bConnected;
             m_toolbtnEdit.Enabled = ((nNumRowsSel == 1) && bConnected);
-            // This overrides the earlier setting, which allowed any non-empty selection, so
-            // multi-row delete stays disabled here.
-            m_toolbtnDelete.Enabled = m_toolbtnEdit.Enabled;
+            m_toolbtnDelete.Enabled = ((nNumRowsSel > 0) && bConnected);
 
             if (!bConnected)
             {

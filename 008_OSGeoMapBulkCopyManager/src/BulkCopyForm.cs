@@ -956,7 +956,7 @@ namespace OSGeo.Map.BulkCopyManager
                 Char[] invaildChars = System.IO.Path.GetInvalidFileNameChars();
                 foreach (Char c in invaildChars)
                 {
-                    if (c != 0x0 && c != '\r' && c != '\n' && !reservedChars.Contains(c.ToString()))
+                    if (c != 0x0 && c != '\r' && c != '\n' && (reservedChars == null || !reservedChars.Contains(c.ToString())))
                     {
                         reservedChars += c;
                     }
@@ -1440,6 +1440,7 @@ namespace OSGeo.Map.BulkCopyManager
             {
                 combo.Items.Add(versionReader.GetName());
             }
+            versionReader.Close();
         }
 
         private void sourceVersion_SelectedIndexChanged(object sender, EventArgs e)
