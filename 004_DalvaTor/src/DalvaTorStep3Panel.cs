@@ -372,7 +372,7 @@ namespace DalvaTor
 
 			configData.NewField(newField, newHeader);
 			listField.Items.Add(newField);
-			listField.SelectedIndex = listField.FindString(newField);
+			listField.SelectedIndex = listField.FindStringExact(newField);
 			btnRemoveField.Enabled = true;
 
 			navigateToSelectedField(newField);

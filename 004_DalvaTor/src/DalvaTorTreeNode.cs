@@ -183,8 +183,13 @@ namespace DalvaTor
 					XmlNodeList fieldXmlNodes = section.SelectNodes("field");
 					foreach (XmlNode field in fieldXmlNodes)
 					{
-						// Fields are not checked the way tabs and sections are; a field without a
-						// name or id attribute throws here.
+						// A field without a name or id attribute is set aside; a field row of its id is
+						// placed again by loadUnattachedField.
+						if (field.Attributes["name"] == null || field.Attributes["id"] == null)
+						{
+							illegalXmlNodes.Add(field);
+							continue;
+						}
 						string fieldName = field.Attributes["name"].Value;
 						if (sectionTreeNode.ContainChildNode(fieldName))
 						{
@@ -607,8 +612,11 @@ namespace DalvaTor
 			DalvaTorTabPanelController  tabPanelController = new DalvaTorTabPanelController();
 			tabPanelController.LocalTreeNode = newTabNode;
 			newTabNode.Tag            = tabPanelController;
-			// dataPanel must not be null here, unlike in LoadTreeFromXml.
-			dataPanel.Controls.Add(tabPanelController.Panel);
+			// dataPanel may be null here, as in LoadTreeFromXml; no panel is added then.
+			if (dataPanel != null)
+			{
+				dataPanel.Controls.Add(tabPanelController.Panel);
+			}
 				
 			XmlNode tabXmlNode = rootXmlNode.OwnerDocument.CreateNode(XmlNodeType.Element, "tab", "");
 			tabXmlNode.Attributes.Append(rootXmlNode.OwnerDocument.CreateAttribute("name"));
@@ -657,7 +665,10 @@ namespace DalvaTor
 			DalvaTorSectionPanelController  sectionPanelController = new DalvaTorSectionPanelController();
 			sectionPanelController.LocalTreeNode = newSectionNode;
 			newSectionNode.Tag            = sectionPanelController;
-			dataPanel.Controls.Add(sectionPanelController.Panel);
+			if (dataPanel != null)
+			{
+				dataPanel.Controls.Add(sectionPanelController.Panel);
+			}
 				
 			XmlNode sectionXmlNode = rootXmlNode.OwnerDocument.CreateNode(XmlNodeType.Element, "section", "");
 			sectionXmlNode.Attributes.Append(rootXmlNode.OwnerDocument.CreateAttribute("title"));

@@ -151,6 +151,15 @@ namespace DalvaTorTests
 		}
 
 		/// <summary>
+		/// Changes the written Project Explorer function as a user editing the file does.
+		/// </summary>
+		private void Edit(string text, string replacement)
+		{
+			File.WriteAllText(configPath, File.ReadAllText(configPath).Replace(text, replacement));
+			AudCfgDataCenter.GlobalDataCenter.ClearData();
+		}
+
+		/// <summary>
 		/// Renames the selected field id in step 3 as a user does: double-click, type, Enter.
 		/// </summary>
 		private static void RenameSelected(DalvaTorStep3Panel step3, string newId)
@@ -346,6 +355,61 @@ namespace DalvaTorTests
 			data.SaveToRootNode(root);
 			Assert.Equal("<field id=\"NOTE\" name=\"Note\" type=\"Text\" editable=\"true\" maxlen=\"\" default=\"\" rows=\"\" key=\"\" sapObject=\"none\" sapProperty=\"\" sapMatchProp=\"\" sapMatchValue=\"\" image=\"\"><description>first</description><description>second</description></field>",
 				data.RootNode.SelectSingleNode("config/tab/section[@title='Job']/field[@id='NOTE']").OuterXml);
+		}
+
+		[Fact]
+		public void AddedFieldIsSelectedWhenAnEarlierIdBeginsWithItsId()
+		{
+			Run(form =>
+			{
+				DalvaTorStep3Panel step3 = Get<DalvaTorStep3Panel>(form, "step3Panel");
+				ListBox list = Get<ListBox>(step3, "listField");
+				list.SelectedItem = "DUE_DATE";
+				RenameSelected(step3, "NEW_FIELD0_DUE");
+				Click(step3, "btnAddField");
+				Assert.Equal("NEW_FIELD0", list.SelectedItem);
+				Assert.Equal("Date", Get<DalvaTorData>(form, "configData").GetFieldType("NEW_FIELD0_DUE"));
+			});
+		}
+
+		[Fact]
+		public void SectionWidthsNotInTheListAreKept()
+		{
+			Edit("fieldwidth=\"50%\"", "fieldwidth=\"120\"");
+			Edit("title=\"Job\" fieldwidth=\"\"", "title=\"Job\" fieldwidth=\"20\"");
+			Run(form =>
+			{
+				Click(form, "btnNext");
+				TreeView tree = Get<TreeView>(Get<DalvaTorStep4Panel>(form, "step4Panel"), "tvProject");
+				tree.SelectedNode = Node(tree, "Section: Work");
+				tree.SelectedNode = Node(tree, "Section: Job");
+				tree.SelectedNode = Node(tree, "Section: Work");
+				Assert.Equal("120", ((DalvaTorTreeNode)Node(tree, "Section: Work")).LocalXmlNode.Attributes["fieldwidth"].Value);
+				Assert.Equal("20", ((DalvaTorTreeNode)Node(tree, "Section: Job")).LocalXmlNode.Attributes["fieldwidth"].Value);
+			});
+		}
+
+		[Fact]
+		public void LayoutWithoutAValidTabLoadsWithoutAPanel()
+		{
+			Edit("<tab name=\"General\">", "<tab>");
+			DalvaTorData data = new DalvaTorData();
+			data.LoadExistPeData();
+			DalvaTorTreeNode root = new DalvaTorTreeNode("");
+			root.LoadTreeFromXml(data, null);
+			Assert.Equal("ProjectExplorer(Tab: General(Section: General Information(Field: Work Order,Field: Due Date,Field: Status,Field: Urgent)))", Tree(root));
+		}
+
+		[Fact]
+		public void FieldWithoutANameIsSetAside()
+		{
+			Edit(" name=\"Urgent\"", "");
+			Run(form =>
+			{
+				Click(form, "btnNext");
+				TreeView tree = Get<TreeView>(Get<DalvaTorStep4Panel>(form, "step4Panel"), "tvProject");
+				Assert.Equal("ProjectExplorer(Tab: General(Section: Work(Field: Work Order,Field: Due Date),Section: Job(Field: Status,Field: )))", Tree(tree.Nodes[0]));
+			});
 		}
 	}
 }
