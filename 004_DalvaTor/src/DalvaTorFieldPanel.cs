@@ -701,6 +701,7 @@ namespace DalvaTor
 			{
 				this.tbImage.Text = "file://" + dlg.FileName;
 			}
+			dlg.Dispose();
 		}
 
 		private void tbName_TextChanged(object sender, System.EventArgs e)

@@ -527,11 +527,11 @@ namespace DalvaTor
 					return false;
 				}
 			}
-			catch(AudConfig.AudCfgException cfgex)
+			catch
 			{
 				odbcTrans.Rollback();
 				odbcTrans = null;
-				throw cfgex;
+				throw;
 			}
 		}
 		#endregion

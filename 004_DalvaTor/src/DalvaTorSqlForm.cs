@@ -49,6 +49,7 @@ namespace DalvaTor
 			this.tbSql.Size = new System.Drawing.Size(384, 280);
 			this.tbSql.TabIndex = 0;
 			this.tbSql.Text = "";
+			this.tbSql.WordWrap = false;
 			// 
 			// btnOk
 			// 

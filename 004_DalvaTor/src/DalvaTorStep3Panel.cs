@@ -253,6 +253,7 @@ namespace DalvaTor
 			// Each bullet is a 3x3 square centered on its point.
 			for(int i = 0; i < 2; i++)
 				g.FillRectangle(brush, points[i].X - 1, points[i].Y - 1, 3, 3);
+			brush.Dispose();
 		}
 
 		public override bool SteppingInFromPrior() 
@@ -501,6 +502,7 @@ namespace DalvaTor
 			DalvaTorSqlForm form = new DalvaTorSqlForm(sql);
 			
 			form.ShowDialog();
+			form.Dispose();
 		}
 	}
 }

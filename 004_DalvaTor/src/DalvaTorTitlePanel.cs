@@ -108,6 +108,8 @@ namespace DalvaTor
 			g.DrawLine(line1, 2, ClientSize.Height - 2, ClientSize.Width - 2, ClientSize.Height - 2);
 			Pen line2 = new Pen(SystemColors.ControlLight, 1);
 			g.DrawLine(line2, 2, ClientSize.Height - 1, ClientSize.Width - 2, ClientSize.Height -1);
+			line1.Dispose();
+			line2.Dispose();
 		}
 
 		/// <summary>

@@ -416,7 +416,7 @@ namespace DalvaTor
 				{
 					return traceNode;
 				}
-				treeNode = treeNode.LastNode;
+				treeNode = treeNode.PrevNode;
 			}
 			return null;
 		}
