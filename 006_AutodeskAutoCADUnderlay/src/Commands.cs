@@ -660,7 +660,7 @@ namespace Autodesk.AutoCAD.Underlay
                 {
                     PromptResult pr;
                     // get the underlay
-                    bool fileValid = true;
+                    bool promptAgain = true;
                     string fileName = null;
                     string filePath = null;
                     UnderlayItem selectedItem = null;
@@ -686,9 +686,9 @@ namespace Autodesk.AutoCAD.Underlay
                         items = AttachUnderlayDialog.GetSheets(filePath, host, desc, false, false);
                         if (items != null && items.Length > 0)
                         {
-                            fileValid = false;
+                            promptAgain = false;
                         }
-                    } while (fileValid == true);
+                    } while (promptAgain == true);
                     //Could have been from a non-reference file error
                     if (items == null)
                         return false;
@@ -715,7 +715,7 @@ namespace Autodesk.AutoCAD.Underlay
                         // Please note that this string should contain only one %s:
                         pso.Message = getExtensionString(IDS_PDF_ATTACH_CLI_PROMPT);   // Attach which page? (? for list)
                     }
-                    fileValid = true;
+                    promptAgain = true;
                     string itemName = null;
                     do
                     {
@@ -791,7 +791,7 @@ namespace Autodesk.AutoCAD.Underlay
                         // apply to listing.
                         if (itemDictionary.ContainsKey(itemName))
                         {
-                            fileValid = false;
+                            promptAgain = false;
                             selectedItem = itemDictionary[itemName];
                         }
                         else
@@ -799,7 +799,7 @@ namespace Autodesk.AutoCAD.Underlay
                             ed.WriteMessage(string.Format(LocalResources.GetString("IDS_INVALIDITEMSELECTION") +
                                 "\n", itemName, filePath));
                         }
-                    } while (fileValid == true);
+                    } while (promptAgain == true);
 
                     // now do the file set
                     UnderlayDefinition definition = (UnderlayDefinition)
