@@ -347,8 +347,7 @@ namespace Autodesk.AutoCAD.Underlay
                 // A single id is wrapped in an array so every caller can index [0]. The id is
                 // ObjectId.Null when nothing valid was chosen.
                 ObjectId id = GetSingleSelection(prompt, refType);
-                ObjectId[] ids = new ObjectId[1] { id };
-                return ids;
+                return new ObjectId[1] { id };
             }
 
             //Prompt the user to select one or more underlay entities
@@ -379,8 +378,7 @@ namespace Autodesk.AutoCAD.Underlay
 
             // Any non-OK result yields a one-element array holding ObjectId.Null. Callers test for
             // this sentinel rather than for an empty array.
-            ObjectId[] noIds = new ObjectId[] { ObjectId.Null };
-            return noIds;
+            return new ObjectId[] { ObjectId.Null };
         }
 
 
