@@ -73,8 +73,7 @@ namespace Autodesk.AutoCAD.Underlay
       m_referenceType = referenceType;
       m_displayName = displayName;
       // The filter text comes whole from the resource string, with nothing appended.
-      string filter = LocalResources.GetString(filterStringId);
-      m_fileFilter = filter;
+      m_fileFilter = LocalResources.GetString(filterStringId);
     }
 
     public UnderlayFileDescriptor(Type definitionType, Type referenceType, string displayName, int extensionResourceId)
@@ -83,8 +82,7 @@ namespace Autodesk.AutoCAD.Underlay
       m_referenceType = referenceType;
       m_displayName = displayName;
       // The filter is loaded by numeric id from the named resource library.
-      string filter = UnmanagedResource.LoadString(UnmanagedResource.GetResourceHandle("Acad2009X2Res.dll"), extensionResourceId);
-      m_fileFilter = filter;
+      m_fileFilter = UnmanagedResource.LoadString(UnmanagedResource.GetResourceHandle("Acad2009X2Res.dll"), extensionResourceId);
     }
   }
 }
