@@ -1278,10 +1278,10 @@ namespace OSGeo.Map.BulkCopyManager
 
         public static bool ValidateSourceProvider(string providerName)
         {
-            string targetProviderName = providerName.ToUpper();
+            string upperCasedProviderName = providerName.ToUpper();
             // Providers whose upper-cased name contains OSGEO.WMS or AUTODESK.RASTER are never
             // offered as a source.
-            if (targetProviderName.Contains("OSGEO.WMS") || targetProviderName.Contains("AUTODESK.RASTER"))
+            if (upperCasedProviderName.Contains("OSGEO.WMS") || upperCasedProviderName.Contains("AUTODESK.RASTER"))
             {
                 return false;
             }
@@ -1292,8 +1292,8 @@ namespace OSGeo.Map.BulkCopyManager
         {
             bool ret = false;
             bool supportsCreateSchema = false;
+            bool supportInsert = false;
             bool supportDescribe = false;
-            bool supportSelect = false;
             bool supportsGetSpatialContexts = false;
             int[] commands = connection.CommandCapabilities.Commands;
             foreach (int c in commands)
@@ -1303,22 +1303,21 @@ namespace OSGeo.Map.BulkCopyManager
                 {
                     supportsCreateSchema = true;
                 }
-                // A target needs ApplySchema, Insert, DescribeSchema and GetSpatialContexts. Here
-                // supportDescribe tracks Insert and supportSelect tracks DescribeSchema. The scan
+                // A target needs ApplySchema, Insert, DescribeSchema and GetSpatialContexts. The scan
                 // stops as soon as all four are seen.
                 if (CommandType.CommandType_Insert == commandType)
                 {
-                    supportDescribe = true;
+                    supportInsert = true;
                 }
                 if (CommandType.CommandType_DescribeSchema == commandType)
                 {
-                    supportSelect = true;
+                    supportDescribe = true;
                 }
                 if (CommandType.CommandType_GetSpatialContexts == commandType)
                 {
                     supportsGetSpatialContexts = true;
                 }
-                if (supportsCreateSchema && supportDescribe && supportSelect && supportsGetSpatialContexts)
+                if (supportsCreateSchema && supportInsert && supportDescribe && supportsGetSpatialContexts)
                 {
                     ret = true;
                     break;
