@@ -803,8 +803,7 @@ namespace OSGeo.Map.BulkCopyManager
             // the lookup key.
             IGWSFeatureSource source = fsc.Find(sourceConnectionName.Items[sourceConnectionName.SelectedIndex].ToString());
             IGWSFeatureSourceSession session = source.StartSession();
-            IConnection con = session.Connection;
-            return con;
+            return session.Connection;
         }
 
         private IConnection GetTargetConnection()
@@ -816,8 +815,7 @@ namespace OSGeo.Map.BulkCopyManager
             IGWSFeatureSourceCollection fsc = gws.FeatureSourceCollection;
             IGWSFeatureSource source = fsc.Find(targetConnectionName.Items[targetConnectionName.SelectedIndex].ToString());
             IGWSFeatureSourceSession session = source.StartSession();
-            IConnection con = session.Connection;
-            return con;
+            return session.Connection;
         }
 
         private void ReopenTargetConnection()
@@ -919,8 +917,7 @@ namespace OSGeo.Map.BulkCopyManager
             // the name that failed. CheckNames puts them in the error message.
             maxLen = -1;
             reservedChars = "";
-            String myStr = name;
-            int len = myStr.Length;
+            int len = name.Length;
 
             // An empty name is invalid, but checking goes on so maxLen and reservedChars are still
             // filled in for the message.
@@ -968,7 +965,7 @@ namespace OSGeo.Map.BulkCopyManager
             {
                 for (int i = 0; i < len; i++)
                 {
-                    if (reservedChars.Contains(myStr[i].ToString()))
+                    if (reservedChars.Contains(name[i].ToString()))
                     {
                         valid = false;
                         break;
@@ -1270,10 +1267,7 @@ namespace OSGeo.Map.BulkCopyManager
                 return ret;
             }
 
-            String connProviderName = null;
-            connProviderName = connection.ConnectionInfo.ProviderName;
-
-            return ValidateSourceProvider(connProviderName);
+            return ValidateSourceProvider(connection.ConnectionInfo.ProviderName);
         }
 
         public static bool ValidateSourceProvider(string providerName)
@@ -1657,9 +1651,7 @@ namespace OSGeo.Map.BulkCopyManager
         /// </summary>
         private Rectangle NodeBounds(TreeNode node)
         {
-            Rectangle nodeRect = node.Bounds;
-            nodeRect = Rectangle.Union(nodeRect, DownArrowBounds(node));
-            return nodeRect;
+            return Rectangle.Union(node.Bounds, DownArrowBounds(node));
         }
 
         /// <summary>
