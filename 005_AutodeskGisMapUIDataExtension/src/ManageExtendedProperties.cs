@@ -264,11 +264,10 @@ namespace Autodesk.Gis.Map.UI.DataExtension
             get
             {
                 string sAcadHelp = this.HelpFile;
-                // This takes the directory part of the help file path. The name says dot, but the
-                // code searches for a backslash. A path with no backslash gives -1, and Remove
-                // then throws.
-                int nLastDot = sAcadHelp.LastIndexOf('\\');
-                return sAcadHelp.Remove(nLastDot);
+                // This takes the directory part of the help file path. A path with no backslash
+                // gives -1, and Remove then throws.
+                int nLastBackslash = sAcadHelp.LastIndexOf('\\');
+                return sAcadHelp.Remove(nLastBackslash);
             }
         }
 
