@@ -479,10 +479,9 @@ namespace Autodesk.Gis.Map.UI.DataExtension
 
         private unsafe void m_calculationToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            bool bIsDbConnection = true;
             // This only checks that AddCalculatedProperty returned true. Adding a property also
             // cancels any pending deletion of the extension.
-            if (bIsDbConnection == AcMapCalculationHelper.AddCalculatedProperty(m_sFeatureSource, m_pExtension))
+            if (AcMapCalculationHelper.AddCalculatedProperty(m_sFeatureSource, m_pExtension))
             {
                 m_bModifyExtensionAfterDialog = true;
                 m_bDeleteExtensionAfterDialog = false;
