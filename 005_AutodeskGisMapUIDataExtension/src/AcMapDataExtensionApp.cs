@@ -67,15 +67,15 @@ namespace Autodesk.Gis.Map.UI.DataExtension
 
       JoinsForm dlg = new JoinsForm();
       // An empty result means the layer has no extension name yet. In that case the dialog is
-      // started through the overload without a primary ID column.
-      String sPrimIDColumnName = AcMapCalculationHelper.GetExtensionName(retArr[3]);
-      if (sPrimIDColumnName.Length == 0)
+      // started through the overload without an extension name.
+      String sExtensionName = AcMapCalculationHelper.GetExtensionName(retArr[3]);
+      if (sExtensionName.Length == 0)
       { 
         dlg.InitializeToDefine(retArr[0], retArr[1], retArr[2], retArr[3]);
       }
       else
       {
-        dlg.InitializeToDefine(retArr[0], retArr[1], retArr[2], retArr[3], sPrimIDColumnName);
+        dlg.InitializeToDefine(retArr[0], retArr[1], retArr[2], retArr[3], sExtensionName);
       }
 
       // Shown modally, so the command does not return until the dialog closes.
