@@ -53,7 +53,7 @@ namespace DalvaTor
 namespace DalvaTor
 {
 	/// <summary>
-	/// Summary description for DalvaTorPageProp.
+	/// Summary description for DalvaTorTabPanel.
 	/// </summary>
 	public class DalvaTorTabPanel : DalvaTorEditPanel
 	{
