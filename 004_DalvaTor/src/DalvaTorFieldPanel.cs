@@ -883,7 +883,7 @@ namespace DalvaTor
             				
 				if(this.cmbSapProperty.Enabled == true && this.cmbSapProperty.Items.Count > 0)
 				{
-					findIndex = this.fildCmoboBoxString(cmbSapProperty, this.strSapProperty);
+					findIndex = this.findComboBoxString(cmbSapProperty, this.strSapProperty);
 					if(findIndex < 0)
 					{
 						findIndex = 0;
@@ -901,7 +901,7 @@ namespace DalvaTor
 				
 				if(this.cmbSapMatchProperty.Enabled == true && this.cmbSapMatchProperty.Items.Count > 0)
 				{
-					findIndex = this.fildCmoboBoxString(cmbSapMatchProperty, this.strSapMatchProperty);
+					findIndex = this.findComboBoxString(cmbSapMatchProperty, this.strSapMatchProperty);
 					if(findIndex < 0)
 					{
 						findIndex = 0;
@@ -916,7 +916,7 @@ namespace DalvaTor
 		/// Exact, case-sensitive match on each item's ToString. Returns -1 when the string is not
 		/// found.
 		/// </summary>
-		private int fildCmoboBoxString(ComboBox combo, string strFind)
+		private int findComboBoxString(ComboBox combo, string strFind)
 		{
 			for(int i = 0; i < combo.Items.Count;i++)
 			{

@@ -189,7 +189,7 @@ namespace DalvaTor
 			return sql;
 		}
 
-		private bool isRequiredFiledsExist(string tableName,string[] fields)
+		private bool isRequiredFieldsExist(string tableName,string[] fields)
 		{
 			try
 			{
@@ -271,7 +271,7 @@ namespace DalvaTor
 			{
 				try
 				{
-					if(!this.isRequiredFiledsExist(tableName,fields))
+					if(!this.isRequiredFieldsExist(tableName,fields))
 					{
 						DialogResult result = MessageBox.Show("Missing required filed in the '" + tableName + "' table.\nTable must be recreated and all the datas will lose.\nWould you like to recreate this table?","Update Database",MessageBoxButtons.YesNo,MessageBoxIcon.Question);
 						if(result == DialogResult.Yes)
@@ -423,12 +423,12 @@ namespace DalvaTor
 						neededColumns.Add("ACTIVESHEET");
 						neededColumns.Add("BASESHEET");
 
-						DataSet dsFieldsSchema = new DataSet();
-						System.IO.StringReader rdrFieldsSchema = new System.IO.StringReader(fieldsXml);
-						dsFieldsSchema.ReadXml(rdrFieldsSchema,XmlReadMode.InferSchema);
-						if(dsFieldsSchema.Tables.Count > 0)
+						DataSet dsFields = new DataSet();
+						System.IO.StringReader rdrFieldsXml = new System.IO.StringReader(fieldsXml);
+						dsFields.ReadXml(rdrFieldsXml,XmlReadMode.InferSchema);
+						if(dsFields.Tables.Count > 0)
 						{
-							DataTable dtEWO = dsFieldsSchema.Tables[0];
+							DataTable dtEWO = dsFields.Tables[0];
 							foreach(DataRow row in dtEWO.Rows)
 							{
 								dv.RowFilter = "Columnname = '" + row["id"].ToString() + "'";

@@ -455,7 +455,7 @@ namespace DalvaTor
 
 		private bool RenameFieldId()
 		{
-			bool isReNamed = false;
+			bool isNameTaken = false;
 			// With no selection or empty text nothing changes and true is returned, so the box is
 			// hidden and the edit dropped.
 			if(listField.SelectedIndex != -1 && tbField.Text != "")
@@ -466,11 +466,11 @@ namespace DalvaTor
 					// selected one allows a change of case only.
 					if(i != listField.SelectedIndex && listField.Items[i].ToString().ToLower() == tbField.Text.ToLower())
 					{
-						isReNamed = true;
+						isNameTaken = true;
 						break;
 					}
 				}
-				if(isReNamed)
+				if(isNameTaken)
 				{
 					string errMessage = string.Format("Cannot rename {0} to {1}. A field id with the name you specified already exists. \nPlease specify another name.", listField.SelectedItem.ToString(), tbField.Text);
 				

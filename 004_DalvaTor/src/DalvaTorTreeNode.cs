@@ -67,9 +67,9 @@ namespace DalvaTor
 		{
 			// GetLastNode searches from the last child backwards, so this returns the last section
 			// in the tree, not the first.
-			TreeNode firstSectionNode = GetLastNode("Section");
+			TreeNode lastSectionNode = GetLastNode("Section");
 			XmlNode  allFieldXmlNode = LocalXmlNode;
-			if (typeName == "Project" && firstSectionNode != null)
+			if (typeName == "Project" && lastSectionNode != null)
 			{
 				DataTable fieldTable = dalvaTorData.FieldSet.Tables["Field"];
 				foreach (DataRow fieldRow in fieldTable.Rows)
@@ -94,7 +94,7 @@ namespace DalvaTor
 						{
 							dataPanel.Controls.Add(fieldPanelController.Panel);
 						}
-						firstSectionNode.Nodes.Add(fieldTreeNode);
+						lastSectionNode.Nodes.Add(fieldTreeNode);
 					}
 				}
 			}
@@ -747,14 +747,14 @@ namespace DalvaTor
 			if (this.Parent != null)
 			{
 				TreeNode parentNode = this.Parent;
-				TreeNode NextNode   = nextParallelNode(this);
-				if (NextNode != null)
+				TreeNode nextParallelNode = this.nextParallelNode(this);
+				if (nextParallelNode != null)
 				{
 					while (this.Nodes.Count > 0)
 					{
 						TreeNode treeNode = this.LastNode;
 						this.Nodes.Remove(treeNode);
-						NextNode.Nodes.Insert(0, treeNode);
+						nextParallelNode.Nodes.Insert(0, treeNode);
 					}
 					parentNode.Nodes.Remove(this);
 					return;
