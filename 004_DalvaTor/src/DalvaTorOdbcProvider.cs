@@ -49,13 +49,12 @@ namespace DalvaTor
 
 		private string createSheetSql()
 		{
-			string sql = "Create Table SHEET \r\n"
+			return "Create Table SHEET \r\n"
 				+ "(SHEETINDEX Int,\r\n"
 				+ "CREATIONDATE VARCHAR(12),\r\n"
 				+ "DESCRIPTION VARCHAR(255),\r\n"
 				+ "PARENT Int,\r\n"
 				+ "WOFID Int);";
-			return sql;
 		}
 
 		private void createSheetTable()
@@ -80,13 +79,12 @@ namespace DalvaTor
 		#region StatusNotesTable
 		private string createStatusNotesSql()
 		{
-			string sql = "Create Table STATUSNOTES \r\n"
+			return "Create Table STATUSNOTES \r\n"
 				+ "(NOTEINDEX Int,\r\n"
 				+ "DESCRIPTION VARCHAR(50),\r\n"
 				+ "CREATIONDATE Date,\r\n"
 				+ "STATUSDATE Date,\r\n"
 				+ "WOFID int);";
-			return sql;
 		}
 		private void createStatusNotesTable()
 		{

@@ -382,7 +382,7 @@ namespace DalvaTor
 				
 				// A nonzero result from CheckData means the panel has an error. With no current
 				// controller, the data counts as valid.
-				if (panel.CheckData() != 0)
+				if (panel.CheckData() != DataError.eSuccess)
 				{
 					return false;
 				}

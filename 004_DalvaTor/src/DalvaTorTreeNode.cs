@@ -733,8 +733,7 @@ namespace DalvaTor
 
 		public int GetTabNodeCount()
 		{
-			int tabCount = this.Nodes.Count;
-			return tabCount;
+			return this.Nodes.Count;
 		}
 		
 		/// <summary>
