@@ -322,7 +322,7 @@ namespace DalvaTorTests
 		}
 
 		[Fact]
-		public void FirstCommitFieldTestPasses()
+		public void CsUnitFieldTestPasses()
 		{
 			new DalvaTorUnitTest.FieldTest().testContainChildNode();
 		}
