@@ -917,15 +917,15 @@ namespace AudConfig
             // The index counts the separator at 2, which has no action.
             int index = toolBar.Buttons.IndexOf(e.Button);
 
-            switch (index)
+            switch ((ToolBarButtonIndex)index)
             {
-                case 0:
+                case ToolBarButtonIndex.NewButton:
                     newJobSpecFile();
                     break;
-                case 1:
+                case ToolBarButtonIndex.OpenButton:
                     openJobConfigSet();
                     break;
-                case 3:
+                case ToolBarButtonIndex.ImportButton:
                     // Import and Export act only while the main configuration set is the current
                     // one.
                     if ( curConfigSet != null
@@ -934,7 +934,7 @@ namespace AudConfig
                         ((AudCfgMainConfigSet)curConfigSet).Import();
                     }
                     break;
-                case 4:
+                case ToolBarButtonIndex.ExportButton:
                     if ( curConfigSet != null
                         && curConfigSet is AudCfgMainConfigSet )
                     {
