@@ -26,7 +26,7 @@ namespace AudConfig
 		{
 			if(host.Variables.Contains(name))
 			{
-				AudCfgIVariableTuple rt=(AudCfgIVariableTuple)host.Variables[name];
+				AudCfgIVariableTuple rt=host.Variables[name];
 				return rt.Value;
 			}
 			else
@@ -120,7 +120,7 @@ namespace AudConfig
 					string val=(string)valueList[i];
 					if(host.Variables.Contains(name))
 					{
-						AudCfgIVariableTuple tuple=(AudCfgIVariableTuple)host.Variables[name];
+						AudCfgIVariableTuple tuple=host.Variables[name];
 						tuple.Value=val;
 					}
 				}
