@@ -22,8 +22,7 @@ namespace AudConfig {
 				string matlUdsTitleSelectString = "name='" + matlUdsTitle.Replace("'", "''") + "'";
 				DataRow[] rows = AudCfgIVariableTable.GlabalIVariableTable.IVariableTable.Select(matlUdsTitleSelectString);				
 				if (rows.Length == 1) {
-					string retTitle = rows[0]["value"].ToString();
-					return retTitle;	
+					return rows[0]["value"].ToString();
 				} else {
 					return columnName;
 				}				

@@ -79,8 +79,7 @@ namespace AudConfig
 		public XmlNodeList GetNodeListByXPath(string xpath)
 		{
 			XmlDocument doc = loadDocument();
-			XmlNodeList s = doc.SelectNodes(xpath);
-			return s;
+			return doc.SelectNodes(xpath);
 		}
 
 		public XmlNode[] GetNodeArrayByXPath(string xpath)
@@ -119,8 +118,7 @@ namespace AudConfig
 		public XmlNode GetNodeNullableByXPath(string xpath)
 		{
 			XmlDocument doc = this.loadDocument();
-			XmlNode node = doc.SelectSingleNode(xpath);
-			return node;
+			return doc.SelectSingleNode(xpath);
 		}
 
 		public void SetValueByXPath(string xpath, string stringValue)

@@ -54,8 +54,7 @@ namespace AudConfig
 		public AudCfgDataFunction GetFunction(string key)
 		{
 			string functionXml = GetValue(key);
-            AudCfgDataFunction func= new AudCfgDataFunction(functionXml);
-            return func;
+            return new AudCfgDataFunction(functionXml);
  		}
 
 		public void SetFunction(string key, AudCfgDataFunction dataFunction)

@@ -125,8 +125,7 @@ namespace AudConfig
         public AudCfgDataFunction GetFunction(string key)
         {
             string funcText = GetValue(key);
-            AudCfgDataFunction function = new AudCfgDataFunction(funcText);
-            return function;
+            return new AudCfgDataFunction(funcText);
         }
 
         /// <summary>
@@ -149,8 +148,7 @@ namespace AudConfig
             {
                 string message =
                     string.Format("function name:[{0}] doesnot exist in {1}", functionName, funcName);
-                AudCfgException ex = new AudCfgException(message, null);
-                throw ex;
+                throw new AudCfgException(message, null);
             }
         }
 

@@ -100,9 +100,8 @@ namespace AudConfig
 		}
 
 		protected virtual AudCfgDataFunction getDataFunction(){
-			AudCfgDataFunction func = AudCfgDataCenter.GlobalDataCenter.
+			return AudCfgDataCenter.GlobalDataCenter.
 				GetFunction(ivFuncName);
-			return func;
 		}
 
 		protected virtual void setDataFunction(AudCfgDataFunction func){

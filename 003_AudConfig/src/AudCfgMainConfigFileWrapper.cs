@@ -57,8 +57,7 @@ namespace AudConfig
 		private AudCfgIVariableCollection ivariables = new AudCfgIVariableCollection();
 		public AudCfgIVariableWrapper CreateIVariableWrapper()
 		{
-			AudCfgIVariableWrapper w = new AudCfgIVariableWrapper(this);
-			return w;
+			return new AudCfgIVariableWrapper(this);
 		}
 		#endregion
 		

@@ -160,8 +160,7 @@ namespace AudConfig {
 			DataRow[] passwRows = ivTable.Select(passwSelectString);
 			// Assumes a PASSW row exists for this level; if none matches, indexing passwRows[0]
 			// throws.
-			string password = (string)passwRows[0]["value"];
-			return password;
+			return (string)passwRows[0]["value"];
 		}
 
 		private void setMainCfgPasswords(int level, string password) {

@@ -24,8 +24,7 @@ namespace AudConfig
 		/// becomes O''Brien.
 		/// </summary>
 		public static string GetEscapedFilterString(string str){
-			string resultStr = str.Replace("'", "''");
-			return resultStr;
+			return str.Replace("'", "''");
 		}
 
 		/// <summary>

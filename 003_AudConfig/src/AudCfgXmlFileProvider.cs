@@ -58,8 +58,7 @@ namespace AudConfig
 			// An empty value means the function was never loaded, so null is returned rather than
 			// a parse of empty XML.
 			if(xmlStr != ""){
-				AudCfgDataFunction func = new AudCfgDataFunction(xmlStr);
-				return func;
+				return new AudCfgDataFunction(xmlStr);
 			}else{
 				return null;
 			}

@@ -99,15 +99,13 @@ namespace AudConfig
 		{
 			string xPath = String.Format(@"/function/folder[@name=""{0}""]" + 
 				"/item/@name", tableName);
-			string[] res = func.GetValueArrayByXPath(xPath);
-			return res;
+			return func.GetValueArrayByXPath(xPath);
 		}
 
 		public string[] GetColumnTitles(string tableName){
 			string xPath = String.Format(@"/function/folder[@name=""{0}""]" + 
 				"/item/@title", tableName);
-			string[] res = func.GetValueArrayByXPath(xPath);
-			return res;
+			return func.GetValueArrayByXPath(xPath);
 		}
 
 		private string getType(System.Xml.XmlNode colNode){

@@ -80,44 +80,38 @@ namespace AudConfig
 		public XmlNodeList GetLabelSetList(string tableName)
 		{
 			string xpath = String.Format("/function/folder[@name=\"{0}\"]/labelsets/labelset", tableName);
-			XmlNodeList nodeList = schemaFunc.GetNodeListByXPath(xpath);
-			return nodeList;
+			return schemaFunc.GetNodeListByXPath(xpath);
 		}
 
 		public XmlNode GetLabelSetNode(string tableName, string labelSetName)
 		{
 			string xpath = String.Format("/function/folder[@name=\"{0}\"]/labelsets/labelset[@name=\"{1}\"]", tableName, labelSetName);
-			XmlNode node = schemaFunc.GetNodeByXPath(xpath);
-			return node;
+			return schemaFunc.GetNodeByXPath(xpath);
 		}
 
 		public XmlNodeList GetLabelLineKeyList(string tableName)
 		{
 			string xpath = String.Format("/function/folder[@name=\"{0}\"]/appendcolumns/column[@name=\"LabelLine\"]/key", tableName);
-			XmlNodeList nodeList = schemaFunc.GetNodeListByXPath(xpath);
-			return nodeList;
+			return schemaFunc.GetNodeListByXPath(xpath);
 		}
 
 		public XmlNodeList GetColumnList(string tableName)
 		{
 			string xpath = String.Format("/function/folder[@name=\"{0}\"]/appendcolumns/column", tableName);
-			XmlNodeList nodeList = schemaFunc.GetNodeListByXPath(xpath);
-			return nodeList;
+			return schemaFunc.GetNodeListByXPath(xpath);
 		}
 
 		public XmlNodeList GetApplicationList(string labelName)
 		{
 			string xpath = String.Format("/function/labelset[@type=\"{0}\"]/application", labelName);
-			XmlNodeList nodeList = labelingFunc.GetNodeListByXPath(xpath);
-			return nodeList;
+			return labelingFunc.GetNodeListByXPath(xpath);
 
 		}
 
 		public XmlNode GetApplicationNode(string tableName)
 		{
 			string xpath = String.Format("/function/folder[@name=\"{0}\"]/appendcolumns/column[@name=\"Application\"]", tableName);
-			XmlNode columnNode = schemaFunc.GetNodeNullableByXPath(xpath);
-			return columnNode;
+			return schemaFunc.GetNodeNullableByXPath(xpath);
 		}
 
 		/// <summary>

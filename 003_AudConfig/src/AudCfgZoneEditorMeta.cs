@@ -13,8 +13,7 @@ namespace AudConfig
 		{
 			AudCfgDataFunction func = getDataFunction();
 			string xpath = string.Format("/function/table[@name='{0}']/attr/@name", tableName);
-			string[] result = func.GetValueArrayByXPath(xpath);
-			return result;
+			return func.GetValueArrayByXPath(xpath);
 		}
 
 		public int[] GetAttrWidths(string tableName)
@@ -38,8 +37,7 @@ namespace AudConfig
 
 		private AudCfgDataFunction getDataFunction()
 		{
-			AudCfgDataFunction result = AudCfgDataCenter.GlobalDataCenter.GetFunction(funcName);
-			return result;
+			return AudCfgDataCenter.GlobalDataCenter.GetFunction(funcName);
 		}
 
 		#endregion

@@ -93,9 +93,7 @@ namespace AudConfig
 		{
 				
 			string xml=GetValue(key);
-			AudCfgDataFunction rt=new AudCfgDataFunction(xml);
-		
-			return rt;
+			return new AudCfgDataFunction(xml);
 		}
 
 		public void SetFunction(string key,AudCfgDataFunction dataFunction)

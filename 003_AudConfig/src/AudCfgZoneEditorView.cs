@@ -297,8 +297,7 @@ namespace AudConfig
 			if (null == column)
 				return -1;
 			string columnMappingName = column.MappingName;
-			int index = this.zoneDataTable.ZETable.Columns.IndexOf(columnMappingName);
-			return index;
+			return this.zoneDataTable.ZETable.Columns.IndexOf(columnMappingName);
 		}
 	}
 }
