@@ -33,11 +33,6 @@ namespace AudConfig {
 					variableDesc = dAttr.Value;
 				}
 
-				XmlAttribute typeAttr = elem.Attributes["type"];
-				if (typeAttr != null) {
-					string variableType = typeAttr.Value;
-				}
-
 				AudCfgIVariableTuple variable = new AudCfgIVariableTuple(variableName, variableDesc);
 				
 				// Add to IV Hashtable

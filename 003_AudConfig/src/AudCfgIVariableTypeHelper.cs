@@ -152,7 +152,6 @@ namespace AudConfig
             XmlNode node = dataFunction.GetNodeNullableByXPath(xpath);
             if(node != null && node.Attributes["type"] != null)
             {
-                string type = node.Attributes["type"].Value.ToLower();
                 if(node.Attributes["ext"] != null)
                 {
                     extName = node.Attributes["ext"].Value;

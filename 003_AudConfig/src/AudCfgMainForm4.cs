@@ -482,7 +482,6 @@ namespace AudConfig
         private void adjustPanelSize()
         {
             Size formSize = Size;
-            Size toolBarSize = toolBar.Size;
 
             // Width minus 14 leaves room for the form border, e.g. a form width of 800 gives 786.
             toolBar.Size = new Size(formSize.Width-14, toolBar.Height);

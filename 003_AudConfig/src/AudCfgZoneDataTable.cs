@@ -559,7 +559,6 @@ namespace AudConfig
         {
             XmlDocument doc = new XmlDocument();
             XmlNode root = doc.CreateNode("element", "labelset", "");
-            XmlAttribute att = doc.CreateAttribute("type");
             return root.OuterXml;
         }
 
