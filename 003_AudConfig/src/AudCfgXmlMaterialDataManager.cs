@@ -164,8 +164,8 @@ namespace AudConfig
 
 		private void saveColumnTable()
 		{
-			string linuxXpath="/function/columns/column";
-			materialFunc.RemoveAllNodesByXPath(linuxXpath);
+			string columnNodesXpath="/function/columns/column";
+			materialFunc.RemoveAllNodesByXPath(columnNodesXpath);
 			lengthHelper.Clear();
 			string columnXpath="/function/columns";
 
