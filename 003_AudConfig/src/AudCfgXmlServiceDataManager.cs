@@ -63,14 +63,14 @@ namespace AudConfig {
 
 		public void SaveServiceData() {
 			if (serviceTable != null) {
-				// IVariable name schema function
+				// Service function
 				string funcString = createServiceXmlString();
  
-				// Parse the name schema string
-				AudCfgDataFunction iVariableNameSchemaFunction = new AudCfgDataFunction(funcString);
+				// Parse the service string
+				AudCfgDataFunction serviceFunction = new AudCfgDataFunction(funcString);
 
 				// Save to DataCenter
-				AudCfgDataCenter.GlobalDataCenter.SetFunction("Service",iVariableNameSchemaFunction);
+				AudCfgDataCenter.GlobalDataCenter.SetFunction("Service",serviceFunction);
 			}		
 		}
 
