@@ -41,13 +41,13 @@ namespace Tests.AudConfig
             string refused = "DSN=AUD Material;UID=norights;PWD=norights;";
             MaterialDatabaseTests.ResetDatabase();
             AudCfgMatOdbcProvider.CloseOdbcProvider();
-            BindingFlags field = BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
-            typeof(AudCfgMatOdbcProvider).GetField("odbcProvider", field).SetValue(null, null);
+            BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
+            typeof(AudCfgMatOdbcProvider).GetField("odbcProvider", flags).SetValue(null, null);
             AudCfgMatOdbcProvider provider = (AudCfgMatOdbcProvider)Activator.CreateInstance(typeof(AudCfgMatOdbcProvider), true);
-            typeof(AudCfgOdbcWrapper).GetField("connectionString", field).SetValue(provider, refused);
-            OdbcConnection connection = (OdbcConnection)typeof(AudCfgOdbcWrapper).GetField("odbcConn", field).GetValue(provider);
+            typeof(AudCfgOdbcWrapper).GetField("connectionString", flags).SetValue(provider, refused);
+            OdbcConnection connection = (OdbcConnection)typeof(AudCfgOdbcWrapper).GetField("odbcConn", flags).GetValue(provider);
             connection.ConnectionString = refused;
-            typeof(AudCfgMatOdbcProvider).GetField("odbcProvider", field).SetValue(null, provider);
+            typeof(AudCfgMatOdbcProvider).GetField("odbcProvider", flags).SetValue(null, provider);
             try
             {
                 using (Dialogs dialogs = new Dialogs(Dialogs.Accept<AudCfgLoginDialog>(d => { d.usernameTextBox.Text = "aud"; d.passwordTextBox.Text = "aud"; })))
@@ -60,7 +60,7 @@ namespace Tests.AudConfig
             finally
             {
                 AudCfgMatOdbcProvider.CloseOdbcProvider();
-                typeof(AudCfgMatOdbcProvider).GetField("odbcProvider", field).SetValue(null, null);
+                typeof(AudCfgMatOdbcProvider).GetField("odbcProvider", flags).SetValue(null, null);
             }
         }
     }
